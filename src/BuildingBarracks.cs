@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour beyond the base building.
+/// </summary>
+public class BuildingBarracks : Building
+{
+    public override void Update()
+    {
+        base.Update();
+    }
+}

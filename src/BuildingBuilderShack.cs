@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour beyond the base building.
+/// </summary>
+public class BuildingBuilderShack : Building
+{
+    public override void Update()
+    {
+        base.Update();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Wood is 0 and the default; there is no None member.
+/// </summary>
+public enum BuildingHitSoundType
+{
+    Wood, Stone
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Metal is 0 and the default; there is no None member.
+/// </summary>
+public enum CharacterBlockSoundType
+{
+    Metal, Wood
+}

@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Keeps a set of clouds inside worldBounds, checked about once per cooldown period, and respawns
+/// any that leave.
+/// </summary>
+public class CloudSystem : MonoBehaviour
+{
+	public Vector2 worldBounds;
+
+	public Vector2 cloudHeight;
+
+	public List<CloudModel> cloudPrefabs = new List<CloudModel>();
+
+	public List<CloudModel> clouds = new List<CloudModel>();
+
+	public int maxClouds = 15;
+
+	private float cloudCheckCooldown = 1f;
+
+	private float cloudCheckTimer;
+
+	private void Start()
+	{
+		RefreshClouds();
+	}
+
+	private void Update()
+	{
+		CheckCloudsLogic();
+	}
+
+	/// <summary>
+	/// Picks a random prefab and parents the instance under this object. A new cloud starts at the
+	/// -x edge unless randomPos is set. Returns without spawning if no prefab is usable.
+	/// </summary>
+	public void SpawnCloud(bool randomPos = false)
+	{
+		CloudModel cloudModel = null;
+		if (cloudPrefabs.Count > 0)
+		{
+			cloudModel = cloudPrefabs[UnityEngine.Random.Range(0, cloudPrefabs.Count)];
+		}
+		if (cloudModel == null)
+		{
+			return;
+		}
+		float x = 0f - worldBounds.x;
+		// Random.Range with the bounds given high-to-low still returns a value within them, so z
+		// spans -y to +y.
+		float z = UnityEngine.Random.Range(worldBounds.y, 0f - worldBounds.y);
+		if (randomPos)
+		{
+			x = UnityEngine.Random.Range(worldBounds.x, 0f - worldBounds.x);
+		}
+		float height = UnityEngine.Random.Range(cloudHeight.x, cloudHeight.y);
+		Vector3 position = new Vector3(x, height, z);
+		CloudModel cloudInstance = UnityEngine.Object.Instantiate(cloudModel, position, base.transform.rotation);
+		// The instance is never added to clouds, so CheckClouds and ClearClouds only act on what
+		// is already in that list.
+		cloudInstance.transform.parent = base.transform;
+	}
+
+	public void RefreshClouds()
+	{
+		ClearClouds();
+		for (int i = 0; i < maxClouds; i++)
+		{
+			SpawnCloud(randomPos: true);
+		}
+	}
+
+	private void CheckCloudsLogic()
+	{
+		// The timer counts down on TimeManager.deltaTime, so the full check runs at most once per
+		// cloudCheckCooldown.
+		if (cloudCheckTimer > 0f)
+		{
+			cloudCheckTimer -= TimeManager.deltaTime;
+			return;
+		}
+		CheckClouds();
+		cloudCheckTimer = cloudCheckCooldown;
+	}
+
+	private void CheckClouds()
+	{
+		// Pruning first drops entries destroyed elsewhere. Destroy is deferred to the end of the
+		// frame, so the second prune may still see this pass's removed clouds as non-null.
+		CleanCloudsList();
+		foreach (CloudModel cloud in clouds)
+		{
+			if (cloud == null)
+			{
+				continue;
+			}
+			bool insideBounds = true;
+			Transform transform = cloud.transform;
+			if (transform.position.x > worldBounds.x || transform.position.x < 0f - worldBounds.x || transform.position.z > worldBounds.y || transform.position.z < 0f - worldBounds.y)
+			{
+				insideBounds = false;
+			}
+			if (!insideBounds)
+			{
+				UnityEngine.Object.Destroy(cloud.gameObject);
+				SpawnCloud();
+			}
+		}
+		CleanCloudsList();
+	}
+
+	private void CloudIsValid(CloudModel cloud)
+	{
+	}
+
+	private void ClearClouds()
+	{
+		foreach (CloudModel cloud in clouds)
+		{
+			if ((bool)cloud)
+			{
+				UnityEngine.Object.Destroy(cloud.gameObject);
+			}
+		}
+	}
+
+	private void CleanCloudsList()
+	{
+		clouds.RemoveAll((CloudModel obj) => obj == null);
+	}
+}

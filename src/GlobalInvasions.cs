@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it has no fields or behaviour of its own.
+/// </summary>
+public class GlobalInvasions : MonoBehaviour {
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// No fields or behaviour of its own.
+/// </summary>
+public class HoverTileIndicator : MonoBehaviour
+{
+	
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Ability is 0 and the default; Accessory is 2.
+/// </summary>
+public enum LordItemType
+{
+    Ability, Skill, Accessory
+}

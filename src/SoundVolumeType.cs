@@ -1,0 +1,7 @@
+/// <summary>
+/// Effects is 0 and the default; Music is 1.
+/// </summary>
+public enum SoundVolumeType
+{
+    Effects, Music
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// No job behaviour beyond the VillagerJob base.
+/// </summary>
+public class VillagerJobPeasant : VillagerJob {
+    
+
+}
