@@ -30,7 +30,7 @@ public class ActionUI : MonoBehaviour {
 		bool showInstructions = false;
 		// The exit hint appears only in action mode when there is no player or the player is dead,
 		// since the player has nothing else to control then.
-		if ( ControlManager.instance.controlMode == ControlMode.Action ) {
+		if ( ControlManager.instance.controlMode == ControlMode.ActionMode ) {
 			if ( EntityManager.instance.player == null || EntityManager.instance.player.status.isAlive == false )
 				showInstructions = true;
 		}

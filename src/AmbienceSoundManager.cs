@@ -19,20 +19,20 @@ public class AmbienceSoundManager : MonoBehaviour {
     public float updateAmbienceTilesTimer;
     const float updateAmbienceTilesDelay = 2.0f;
 
-    MasterAudio.PlaySoundResult windResult;
+    PlaySoundResult windResult;
     public float targetWindVolume;
 
-    MasterAudio.PlaySoundResult forestResult;
+    PlaySoundResult forestResult;
     int treeCount;
 
-    MasterAudio.PlaySoundResult fertileResult;
+    PlaySoundResult fertileResult;
     int fertileCount;
 
-    MasterAudio.PlaySoundResult waterResult;
+    PlaySoundResult waterResult;
     int waterCount;
     const int waterTileRange = 2;
 
-    MasterAudio.PlaySoundResult beachResult;
+    PlaySoundResult beachResult;
     public float edgeDistance;
     const float beachDist = 75.0f;
 
@@ -64,7 +64,7 @@ public class AmbienceSoundManager : MonoBehaviour {
     }
     float housingSoundTimer;
 
-    MasterAudio.PlaySoundResult battleAmbienceResult;
+    PlaySoundResult battleAmbienceResult;
     public float targetBattleAmbienceVolume;
     public float battleAmbienceUpdateTimer;
     const float battleAmbienceUpdateDelay = 0.5f;
@@ -440,7 +440,7 @@ public class AmbienceSoundManager : MonoBehaviour {
         // The tile logic uses the focused tile when in first person, because that's where we're actually in control
         // However, the ambience logic uses the current camera target, which doesn't exist when focusing directly
         Vector3 targetPosition = Vector3.zero;
-        if (ControlManager.instance.controlMode == ControlManager.ControlMode.Action) {
+        if (ControlManager.instance.controlMode == ControlMode.ActionMode) {
             // First person
             if(CameraActionTarget.instance) {
                 targetPosition = CameraActionTarget.instance.transform.position;
@@ -469,7 +469,7 @@ public class AmbienceSoundManager : MonoBehaviour {
             if(ambientTile == null) continue;
 
             if(ambientTile.resourceDeposit != null) {
-                if(ambientTile.resourceDeposit.depositType == DepositType.Trees) {
+                if(ambientTile.resourceDeposit.depositType == ResourceDepositType.Trees) {
                     treeCount++;
                 }
             }

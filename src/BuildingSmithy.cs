@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class BuildingSmithy : Building
 {
-	public SmithyType smithyType = SmithyType.Sword;
+	public SmithyType smithyType = SmithyType.Weapon;
 	public Transform craftPosition;
 	public GameObject deliveryReadyModel;
 	public GameObject craftingModel;
@@ -83,7 +83,7 @@ public class BuildingSmithy : Building
 	/// </summary>
 	public ResourceType SmithyResourceType()
 	{
-		if (smithyType == SmithyType.Sword)
+		if (smithyType == SmithyType.Weapon)
 		{
 			return ResourceType.Weapons;
 		}

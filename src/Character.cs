@@ -440,12 +440,12 @@ public class Character : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only non-boss Evil units are scaled. Easy gives x0.8 rounded up, so 101 becomes 81; Brutal
+    /// Only non-boss Attacker units are scaled. Easy gives x0.8 rounded up, so 101 becomes 81; Brutal
     /// gives x1.5. Medium and other levels are left unchanged.
     /// </summary>
     void InitDifficultyHealth() {
         if (!traits.isBoss) {
-            if (team == Team.Evil) {
+            if (team == Team.Attacker) {
                 if (InvasionManager.instance.difficulty == DifficultyLevel.Easy) {
                     stats.maxHealth = Mathf.CeilToInt(stats.maxHealth * 0.8f);
                 }
@@ -1042,7 +1042,7 @@ public class Character : MonoBehaviour {
     /// health. Calling again on an existing bar only restarts its timer.
     /// </summary>
     public void ShowHealthBar (float startingHealth = 1f, float duration = 3f) {
-        if (ControlManager.instance.controlMode != ControlMode.Normal || !status.isAlive) {
+        if (ControlManager.instance.controlMode != ControlMode.TacticalMode || !status.isAlive) {
             return;
         }
         // Create a new healthbar for this character if it does not already have one
@@ -1072,7 +1072,7 @@ public class Character : MonoBehaviour {
 
     /// <summary>
     /// The ring is created once per selection, sized to three times the body radius, green for
-    /// non-Evil teams and red for Evil. It is destroyed when the unit is deselected or dies.
+    /// Defenders and red for Attackers. It is destroyed when the unit is deselected or dies.
     /// </summary>
     void SelectionIndicatorLogic () {
         // Create selection indicator, and set it to our current selection color
@@ -1082,7 +1082,7 @@ public class Character : MonoBehaviour {
                 selectionIndicator.transform.parent = transform;
                 selectionIndicator.SetSize(characterRadius * 3);
                 Color indicatorColor = Color.green;
-                if (team == Team.Evil) {
+                if (team == Team.Attacker) {
                     indicatorColor = Color.red;
                 }
                 selectionIndicator.SetColor(indicatorColor);
@@ -1164,7 +1164,7 @@ public class Character : MonoBehaviour {
         if (duration <= 0f || stats.statusEffectImmunities.Contains(statusType)) {
             return;
         }
-        if (statusType == StatusEffectType.Burn && stats.attributes.Contains(CharacterAttribute.FireWeakness)) {
+        if (statusType == StatusEffectType.Burning && stats.attributes.Contains(CharacterAttribute.FireWeakness)) {
             duration *= 2;
         }
         StatusEffect ste = Global.instance.effects.GetStatusEffect(statusType);

@@ -76,7 +76,7 @@ public class CharacterAction : MonoBehaviour
 		float blockSoundVoumeModifier = 0.6f;
 		// In Directional mode, hits far from the camera are quieter unless the player is involved.
 		// Other modes use one fixed volume.
-		if (ControlManager.instance.controlMode == ControlMode.Directional)
+		if (ControlManager.instance.controlMode == ControlMode.ActionMode)
 		{
 			if (distance <= 10)
 			{
@@ -543,8 +543,8 @@ public class CharacterAction : MonoBehaviour
 			character.neutralCamp.stats.defenderCount--;
 		}
 
-		// Blue deaths count as kills and every other team's deaths as losses.
-		if (character.team == Team.Blue)
+		// Attacker deaths count as kills and defender deaths as losses.
+		if (character.team == Team.Attacker)
 		{
 			GameManager.instance.gameStats.kills++;
 		} else

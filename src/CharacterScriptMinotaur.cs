@@ -9,7 +9,7 @@ public class CharacterScriptMinotaur : CharacterScript {
 	public override void Start () {
 		if(skinRend){
 			Color newColor = colorDefender;
-			if(character.team == CharacterTeam.Attacker){
+			if(character.team == Team.Attacker){
 				newColor = colorAttacker;
 			}
 			// Reading material gives this renderer its own material instance, so each minotaur

@@ -33,10 +33,10 @@ public class CursorManager  : MonoBehaviour
 	private void CursorLockLogic(){
 		bool shouldLockCursor = false;
 		// Any open menu, confirmation box or debrief screen forces an unlocked, visible cursor,
-		// even in tactical mode.
+		// even in action mode, where the cursor is otherwise locked.
 		if(GameGUI.instance.mainMenuActive || GUIConfirmationBox.isOpen || GUIDebriefScreen.isActive){
 			// Unlock.
-		}else if(ControlManager.instance.controlMode == ControlManager.ControlModes.TACTICAL){
+		}else if(ControlManager.instance.controlMode == ControlMode.ActionMode){
 			// Lock.
 			shouldLockCursor = true;
 		}

@@ -72,7 +72,7 @@ public class Explosion : MonoBehaviour
 			if (tileAtPosition.building != null && !tileAtPosition.building.isTrap)
 			{
 				tileAtPosition.building.stats.health -= buildingDamage;
-				tileAtPosition.building.OnBuildingHit();
+				tileAtPosition.building.OnBuildingHit(null);
 			}
 		}
 		if ((bool)particleEffect)

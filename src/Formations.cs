@@ -30,7 +30,7 @@ public class Formations
 		{
 			columns = Mathf.CeilToInt(Mathf.Sqrt(count));
 		}
-		else if (formationType == FormationType.Line)
+		else if (formationType == FormationType.ShortLine)
 		{
 			columns = 5;
 		}

@@ -77,8 +77,8 @@ public class GUIBuildingCustomUIHousing : GUIBuildingCustomUI {
 
 		if ( serviceElementHolder != null ) {
 			foreach ( BuildingServiceType s in housing.accessedServices ) {
-				// Placeholder entries are not shown as services.
-				if ( s == BuildingServiceType.Placeholder ) continue;
+				// None entries are not shown as services.
+				if ( s == BuildingServiceType.None ) continue;
 				GUIHousingServiceElement inst = Instantiate( serviceElementPrefab, serviceElementHolder );
 				inst.service = s;
 				inst.housing = housing;

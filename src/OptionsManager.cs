@@ -229,7 +229,7 @@ public class GraphicsOptionData
     /// </summary>
     public void SetOption(GraphicsOptionType optionType, bool value)
     {
-        if (optionType == GraphicsOptionType.VSync)
+        if (optionType == GraphicsOptionType.vSync)
         {
             vSync = value;
         }
@@ -249,7 +249,7 @@ public class GraphicsOptionData
 
     public bool GetOption(GraphicsOptionType optionType)
     {
-        if (optionType == GraphicsOptionType.VSync)
+        if (optionType == GraphicsOptionType.vSync)
         {
             return vSync;
         }

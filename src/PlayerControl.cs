@@ -110,7 +110,7 @@ public class PlayerControl : MonoBehaviour{
 			charAI.StopNavAgent();
 		}
 		
-		if(ControlManager.instance.controlMode == ControlMode.Normal && character.isPlayer){
+		if(ControlManager.instance.controlMode == ControlMode.ActionMode && character.isPlayer){
 			ControlLogic();
 			
 		}else{ 

@@ -123,7 +123,7 @@ public class ResourceDeposit : MonoBehaviour {
             spawnedVariation.transform.rotation = model.transform.rotation;
 
             // Trees
-            if (depositType == ResourceDepositType.Tree) {
+            if (depositType == ResourceDepositType.Trees) {
                 treeModel = spawnedVariation.GetComponent<TreeModel>();
             }
         }
@@ -174,7 +174,7 @@ public class ResourceDeposit : MonoBehaviour {
     /// </summary>
     public static string GetResourceName(ResourceDepositType resourceType) {
         string baseID = "RESOURCE_DEPOSIT_";
-        if (resourceType == ResourceDepositType.Tree) {
+        if (resourceType == ResourceDepositType.Trees) {
             baseID += "TREE";
         }
         else if (resourceType == ResourceDepositType.Stone) {

@@ -1,16 +1,16 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class TextTools {
+public static class TextTools {
 
-    public static string Bold(string text) {
+    public static string Bold(this string text) {
         return "<b>" + text + "</b>";
     }
 
     /// <summary>
     /// ToHtmlStringRGB drops alpha, so transparency is not carried into the tag.
     /// </summary>
-    public static string ApplyColor(string text, Color color) {
+    public static string ApplyColor(this string text, Color color) {
         return "<color=#" + ColorUtility.ToHtmlStringRGB(color) + ">" + text + "</color>";
     }
 

@@ -298,7 +298,7 @@ public class VillagerJobWoodcutter : VillagerJob
 		List<VillagerJobWoodcutter> otherWoodcutters = GetOtherWoodcutters ();
 
 		foreach (WorldMapTile tile in lumberCamp.jobTiles) {
-			if (tile.resourceDeposit == null || tile.resourceDeposit.depositType != ResourceDepositType.Tree) {
+			if (tile.resourceDeposit == null || tile.resourceDeposit.depositType != ResourceDepositType.Trees) {
 				continue;
 			}				
 
