@@ -626,7 +626,7 @@ public class Character : MonoBehaviour {
         }
         WeaponCollider weaponCollider = equipment.weaponColliders[index];
         if (weaponCollider != null) {
-            weaponCollider.EnableCollider();
+            weaponCollider.EnableCollider(true);
         }
     }
 

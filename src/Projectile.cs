@@ -301,7 +301,7 @@ public class Projectile : MonoBehaviour {
             currentHitData.hitOrigin = myTransform.position;
             currentHitData.hitPosition = other.ClosestPointOnBounds(myTransform.position);
 
-            target.charAct.GetHit(currentHitData, hitSound: !noHitSound);
+            target.charAct.GetHit(currentHitData, playSounds: !noHitSound);
 
             // When puncturing, the projectile keeps flying and can hit further characters.
             if (!punctureThroughCharacters) {

@@ -32,6 +32,13 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { gameObjects.Add(go); }
 
+        // Puts a root built while creatingAssets was set into the scene: it wakes like a loaded scene.
+        public static void AddToScene(GameObject root)
+        {
+            root.isAsset = false;
+            EnteredScene(root);
+        }
+
         static State StateOf(Component c)
         {
             if (!states.TryGetValue(c, out State s)) states[c] = s = new State();

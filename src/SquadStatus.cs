@@ -1,0 +1,6 @@
+[System.Serializable]
+public class SquadStatus
+{
+	public bool isSelected;
+	public bool isInCombat;
+}
