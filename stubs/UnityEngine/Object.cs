@@ -419,7 +419,15 @@ namespace UnityEngine
             while (stack.Count > 0)
             {
                 IEnumerator top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e)
+                {
+                    // Like Unity: the exception is logged and the coroutine ends.
+                    Debug.LogException(e);
+                    break;
+                }
+                if (!more) { stack.Pop(); continue; }
                 object y = top.Current;
                 if (y is WaitForSeconds w) waitUntil = Time.time + w.seconds;
                 else if (y is WaitForEndOfFrame) waitEndOfFrame = true;
