@@ -43,6 +43,8 @@ public class PlayerInput
                 return true;
             case "click":
                 return Click(w[1], w.Skip(2).ToArray());
+            case "hover":
+                return Hover(w.Length > 1 ? w[1] : null, w.Length > 2 ? int.Parse(w[2]) : 0);
             case "screen":
                 Screen();
                 return true;
@@ -59,6 +61,33 @@ public class PlayerInput
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
+    // The n-th active object carrying a component of that type, or of that name.
+    static GameObject Find(string typeOrName, int index)
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>()
+            .Where(c => c.GetType().Name == typeOrName || c.gameObject.name == typeOrName)
+            .Select(c => c.gameObject).Distinct().ElementAtOrDefault(index);
+    }
+
+    // `hover Type|Name [n]`: the pointer is over that UI object (it is the topmost one there, as
+    // nothing is drawn); `hover` alone: over no UI.
+    bool Hover(string target, int index)
+    {
+        GameObject over = null;
+        if (target != null)
+        {
+            over = Find(target, index);
+            if (over == null)
+            {
+                output.WriteLine("? no active " + target);
+                return false;
+            }
+        }
+        UnityEngine.EventSystems.EventSystem.current.pointerTarget = over;
+        Frames(1);
+        return true;
+    }
+
     // `click Type.Method [n] [argument]`: calls the public handler on the n-th active component of
     // that type, as a scene's Button or Toggle would, then runs a frame.
     bool Click(string target, string[] rest)
@@ -67,14 +96,13 @@ public class PlayerInput
         string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
         int index = 0;
         if (rest.Length > 0 && int.TryParse(rest[0], out int n)) { index = n; rest = rest.Skip(1).ToArray(); }
-        Component[] found = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>()
-            .Where(c => c.GetType().Name == typeName).ToArray();
-        if (index >= found.Length)
+        Component handler = Find(typeName, index)?.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName);
+        if (handler == null)
         {
             output.WriteLine("? no active " + typeName);
             return false;
         }
-        MethodInfo m = found[index].GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+        MethodInfo m = handler.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == rest.Length);
         if (m == null)
         {
@@ -82,7 +110,7 @@ public class PlayerInput
             return false;
         }
         object[] args = m.GetParameters().Select((p, i) => Convert.ChangeType(rest[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-        m.Invoke(found[index], args);
+        m.Invoke(handler, args);
         Frames(1);
         return true;
     }

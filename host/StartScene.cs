@@ -92,7 +92,7 @@ public static class StartScene
         foreach (string c in components.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
         {
             Type t = TypeNamed(c);
-            if (typeof(Graphic).IsAssignableFrom(t) || t == typeof(Canvas)) go.AddComponent<RectTransform>();
+            if (typeof(Graphic).IsAssignableFrom(t) || t == typeof(Canvas) || IsInterface(t)) go.AddComponent<RectTransform>();
             // A type named twice gets two components; one that a RequireComponent added is reused.
             Component added = listed.Contains(t) ? null : go.GetComponent(t);
             listed.Add(t);
@@ -172,12 +172,16 @@ public static class StartScene
         Set(c, path[1], v[1]);
     }
 
-    // Sets a field (a dotted path through [Serializable] classes) from its text in scene.txt.
+    // Sets a field or property (a dotted path through [Serializable] classes) from its text.
     static void Set(object owner, string path, string text)
     {
         string[] parts = path.Split('.');
         for (int i = 0; i < parts.Length - 1; i++) owner = Field(owner, parts[i]).GetValue(owner);
-        FieldInfo f = Field(owner, parts[parts.Length - 1]);
+        string name = parts[parts.Length - 1];
+        PropertyInfo p = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null
+            ? owner.GetType().GetProperty(name) : null;
+        if (p != null) { p.SetValue(owner, Value(owner as Component, null, p.PropertyType, text)); return; }
+        FieldInfo f = Field(owner, name);
         f.SetValue(owner, Value(owner as Component, f, f.FieldType, text));
     }
 
@@ -212,7 +216,7 @@ public static class StartScene
             int open = rest.IndexOf('(');
             if (open >= 0) { settings = rest.Substring(open + 1, rest.LastIndexOf(')') - open - 1); rest = rest.Substring(0, open).Trim(); }
             Type type = rest.Length > 0 ? TypeNamed(rest) : t;
-            GameObject go = Make(text.StartsWith("child") ? f.Name : type.Name, type == typeof(GameObject) ? "" : type.Name,
+            GameObject go = Make(text.StartsWith("child") ? (f != null ? f.Name : type.Name) : type.Name, type == typeof(GameObject) ? "" : type.Name,
                 text.StartsWith("child") ? owner.transform : null);
             Component c = type == typeof(GameObject) ? null : go.GetComponent(type);
             if (c != null) Wire(c, settings);

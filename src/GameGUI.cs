@@ -407,6 +407,13 @@ public class GameGUI : MonoBehaviour
 #region GUI Hovers
     //Hover Objects
 	private void HoverObjectLogic() {
+		//Topmost UI object under the pointer
+		if (eventSystem) {
+			List<UnityEngine.EventSystems.RaycastResult> results = new List<UnityEngine.EventSystems.RaycastResult>();
+			eventSystem.RaycastAll(new UnityEngine.EventSystems.PointerEventData(eventSystem) { position = Input.mousePosition }, results);
+			hoverObject = results.Count > 0 ? results[0].gameObject : null;
+		}
+
 		//Remove inactive hover object
 		if (hoverObject != null && !hoverObject.gameObject.activeInHierarchy) {
 			// Hover references to hidden objects are dropped so tooltips and banners do not stick.

@@ -36,8 +36,11 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        // Set by the host: true while the pointer is over a UI element that blocks raycasts.
-        public bool pointerOverUI { get; set; }
+        // Set by the host, since nothing is drawn: the topmost UI object under the pointer, or
+        // only that the pointer is over some UI element.
+        public GameObject pointerTarget { get; set; }
+        public bool pointerOverUI { get { return overUI || pointerTarget != null; } set { overUI = value; } }
+        bool overUI;
         public bool sendNavigationEvents { get; set; } = true;
         public int pixelDragThreshold { get; set; } = 10;
         public GameObject firstSelectedGameObject { get; set; }
@@ -47,6 +50,14 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject() { return pointerOverUI; }
         public bool IsPointerOverGameObject(int pointerId) { return pointerOverUI; }
+
+        // The UI objects under the pointer, topmost first.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            if (pointerTarget != null && pointerTarget.activeInHierarchy)
+                raycastResults.Add(new RaycastResult { gameObject = pointerTarget, screenPosition = eventData.position });
+        }
 
         public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
@@ -69,6 +80,14 @@ namespace UnityEngine.EventSystems
         protected override void OnDisable() { systems.Remove(this); }
         protected override void OnDestroy() { systems.Remove(this); }
         void Register() { if (!systems.Contains(this)) systems.Add(this); }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public Vector2 screenPosition;
+        public float distance;
+        public bool isValid { get { return gameObject != null; } }
     }
 
     public abstract class AbstractEventData
