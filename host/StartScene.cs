@@ -71,10 +71,10 @@ public static class StartScene
         return new[] { line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim() };
     }
 
-    static Type TypeNamed(string name)
+    static Type TypeNamed(string name, bool anyType = false)
     {
-        Type t = game.GetType(name) ?? game.GetReferencedAssemblies().Select(Assembly.Load).SelectMany(a => a.GetTypes())
-            .FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+        var candidates = game.GetReferencedAssemblies().Select(Assembly.Load).SelectMany(a => a.GetTypes()).Where(x => x.Name == name);
+        Type t = game.GetType(name) ?? candidates.FirstOrDefault(x => typeof(Component).IsAssignableFrom(x)) ?? (anyType ? candidates.FirstOrDefault() : null);
         if (t == null) throw new InvalidDataException("scene.txt: no component type " + name);
         return t;
     }
@@ -177,6 +177,13 @@ public static class StartScene
     {
         string[] parts = path.Split('.');
         for (int i = 0; i < parts.Length - 1; i++) owner = Field(owner, parts[i]).GetValue(owner);
+        // A widget's inspector value that the engine stand-in keeps as a property (Slider.maxValue).
+        PropertyInfo p = owner.GetType().GetProperty(parts[parts.Length - 1]);
+        if (owner is Component && owner.GetType().Namespace == "UnityEngine.UI" && p != null && p.CanWrite)
+        {
+            p.SetValue(owner, Value(owner as Component, null, p.PropertyType, text));
+            return;
+        }
         FieldInfo f = Field(owner, parts[parts.Length - 1]);
         f.SetValue(owner, Value(owner as Component, f, f.FieldType, text));
     }
@@ -211,7 +218,15 @@ public static class StartScene
             string settings = null;
             int open = rest.IndexOf('(');
             if (open >= 0) { settings = rest.Substring(open + 1, rest.LastIndexOf(')') - open - 1); rest = rest.Substring(0, open).Trim(); }
-            Type type = rest.Length > 0 ? TypeNamed(rest) : t;
+            Type type = rest.Length > 0 ? TypeNamed(rest, text.StartsWith("new")) : t;
+            if (text.StartsWith("new") && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+            {
+                // `new Type(...)` of a data class or asset: a list entry, a language, a profile.
+                object data = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : Activator.CreateInstance(type);
+                if (settings != null)
+                    foreach (string s in Split(settings)) Set(data, s.Split(new[] { '=' }, 2)[0].Trim(), s.Split(new[] { '=' }, 2)[1].Trim());
+                return data;
+            }
             GameObject go = Make(text.StartsWith("child") ? f.Name : type.Name, type == typeof(GameObject) ? "" : type.Name,
                 text.StartsWith("child") ? owner.transform : null);
             Component c = type == typeof(GameObject) ? null : go.GetComponent(type);

@@ -93,6 +93,11 @@ public class MainMenuUI : MonoBehaviour
                 screenControls.HideChangeKeyPanel();
             }
             screenControls.gameObject.SetActive(menuState == MainMenuState.Controls);
+            if (menuState == MainMenuState.Controls)
+            {
+                // Function names in the active language.
+                screenControls.UpdateElementNames();
+            }
         }
     }
 

@@ -235,6 +235,8 @@ namespace UnityEngine
             Time.ResetClock();
             Input.ResetAll();
             Application.quitRequested = false;
+            Screen.Reset();
+            QualitySettings.Reset();
             SceneManagement.SceneManager.Clear();
         }
     }

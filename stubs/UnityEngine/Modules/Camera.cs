@@ -125,6 +125,8 @@ namespace UnityEngine
             if (preferredRefreshRate > 0) refreshRate = preferredRefreshRate;
         }
         public static void SetResolution(int width, int height, FullScreenMode mode) { SetResolution(width, height, mode != FullScreenMode.Windowed, 0); fullScreenMode = mode; }
+        // A fresh start of the program: the display's own mode.
+        internal static void Reset() { SetResolution(1920, 1080, true, 60); }
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

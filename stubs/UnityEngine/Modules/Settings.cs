@@ -21,6 +21,12 @@ namespace UnityEngine
         public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, names.Length - 1); }
+        // A fresh start of the program: the project's quality settings.
+        internal static void Reset()
+        {
+            level = 3; antiAliasing = 0; shadowCascades = 4; shadowDistance = 150f; shadowResolution = ShadowResolution.High;
+            shadows = ShadowQuality.All; softParticles = true; vSyncCount = 1;
+        }
     }
 
     // In memory only: the host can save or load them itself if it wants them to last.
