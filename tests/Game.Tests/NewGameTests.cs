@@ -97,8 +97,11 @@ public class NewGameTests
             BuildingKeep keep = TownManager.instance.keep;
             Assert.NotNull(keep);
             Assert.Contains(keep, EntityManager.instance.allBuildings);
-            Assert.All(keep.occupyingTiles, t => Assert.True(t.territory && t.building == keep));
-            Assert.True(TownManager.instance.territoryTiles.Count > keep.occupyingTiles.Count);
+            Assert.All(keep.occupyingTiles, t => Assert.True(t.building == keep));
+            // The territory is every tile within the keep's range of its footprint, and no other.
+            int range = keep.stats.territoryRange;
+            foreach (WorldMapTile t in WorldMapManager.instance.allTiles)
+                Assert.Equal(keep.occupyingTiles.Any(o => Mathf.Abs(o.q - t.q) <= range && Mathf.Abs(o.r - t.r) <= range), t.territory);
 
             Squad lord = TownManager.instance.lordSquad;
             Squad militia = EntityManager.instance.allSquads.First(s => s.squadID == "MILITIA");
@@ -149,5 +152,64 @@ public class NewGameTests
             Assert.Contains(EntityManager.instance.allSquads, s => s.squadID == "MILITIA" && s.troops.Count > 0);
             Assert.NotNull(TownManager.instance.lordSquad);
         }
+    }
+
+    [Fact]
+    public void EndGameReturnsToTheMenuKeepingTheStash()
+    {
+        using (var game = new GameScene())
+        {
+            PlayerManager player = PlayerManager.instance;
+            player.AddAvailableLordItem(Item("RING"), false);
+            player.AddAvailableLordItem(Item("AMULET"), false);
+            game.Run("click MainMenuScreenBase.ClickNewGame", "frames 2");
+            // The ring is worn into the run and used up by it; the amulet stays in the stash.
+            game.Run("hover GUILordItemElement 0", "down Mouse0", "frames 1", "hover AccessorySlot0", "up Mouse0", "frames 2", "hover");
+            LordItem worn = player.lordInventory.accessorySlots[0];
+            StartNewGame(game);
+            game.Run("press Escape", "click MainMenuScreenBase.ClickEndGame", "click GUIConfirmationBox.ClickConfirm", "frames 5");
+
+            Assert.True(MainMenuUI.instance.screenBase.gameObject.activeInHierarchy);
+            Assert.True(MainMenuUI.instance.screenBase.buttonContinueGame.activeSelf);
+            Assert.Single(player.availableLordItems);
+            Assert.NotEqual(worn, player.availableLordItems[0]);
+            Assert.Null(player.lordInventory.accessorySlots[0]);
+        }
+    }
+
+    [Fact]
+    public void SurrenderShowsTheDefeatAndDeletesTheSave()
+    {
+        using (var game = new GameScene())
+        {
+            game.Run("click MainMenuScreenBase.ClickNewGame");
+            StartNewGame(game);
+            game.Run("press Escape", "click MainMenuScreenBase.ClickSurrender", "click GUIConfirmationBox.ClickCancel");
+            Assert.False(GUIDebriefScreen.isActive);
+            game.Run("click MainMenuScreenBase.ClickSurrender", "click GUIConfirmationBox.ClickConfirm", "frames 5");
+            Assert.True(GUIDebriefScreen.isActive);
+            Assert.True(GUIDebriefScreen.instance.isDefeat);
+            Assert.False(SaveLoad.SavedGameInProgress());
+        }
+    }
+
+    [Fact]
+    public void HarderDifficultiesGiveInvadersMoreHealth()
+    {
+        float[] health = new float[2];
+        int i = 0;
+        foreach (string button in new[] { "0", "3" })
+        {
+            using (var game = new GameScene())
+            {
+                game.Run("click MainMenuScreenBase.ClickNewGame", "click GUIDifficultyLevelButton.OnClick " + button);
+                StartNewGame(game);
+                Character bandit = EntityManager.instance.allNeutralCamps[0].SpawnDefender();
+                game.Run("frames 2");
+                health[i++] = bandit.stats.maxHealth;
+            }
+        }
+        Assert.Equal(80f, health[0]);
+        Assert.Equal(150f, health[1]);
     }
 }
