@@ -188,6 +188,8 @@ public class CameraControl : MonoBehaviour
         {
             orbitCamTactical.zoomInKey = InputManager.instance.settings.camZoomIn;
             orbitCamTactical.zoomOutKey = InputManager.instance.settings.camZoomOut;
+            orbitCamTactical.orbitLeftKey = InputManager.instance.settings.camOrbitLeft;
+            orbitCamTactical.orbitRightKey = InputManager.instance.settings.camOrbitRight;
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Ultimate Orbit Camera asset: orbits its transform around a target with the mouse axes and zooms with keys; written for this project.
+// Stand-in for the Ultimate Orbit Camera asset: orbits its transform around a target with the mouse axes or keys and zooms with keys; written for this project.
 using UnityEngine;
 
 public class UltimateOrbitCamera : MonoBehaviour
@@ -22,6 +22,10 @@ public class UltimateOrbitCamera : MonoBehaviour
     public int orbitMouseButton = -1;
     public KeyCode zoomInKey = KeyCode.None;
     public KeyCode zoomOutKey = KeyCode.None;
+    // Keys that turn the camera around its target, at orbitKeySpeed degrees per second.
+    public KeyCode orbitLeftKey = KeyCode.None;
+    public KeyCode orbitRightKey = KeyCode.None;
+    public float orbitKeySpeed = 90f;
     // Distance units per second while a zoom key is held, and per unit of "Mouse ScrollWheel".
     public float zoomSpeed = 50f;
     public float scrollZoomSpeed = 20f;
@@ -53,6 +57,8 @@ public class UltimateOrbitCamera : MonoBehaviour
             xVelocity += Input.GetAxis("Mouse X") * xSpeed * (invertAxisX ? -1f : 1f);
             yVelocity -= Input.GetAxis("Mouse Y") * ySpeed * (invertAxisY ? -1f : 1f);
         }
+        if (orbitLeftKey != KeyCode.None && Input.GetKey(orbitLeftKey)) x += orbitKeySpeed * dt;
+        if (orbitRightKey != KeyCode.None && Input.GetKey(orbitRightKey)) x -= orbitKeySpeed * dt;
         x += xVelocity;
         y = ClampPitch(y + yVelocity);
         float keep = Mathf.Pow(Mathf.Clamp01(dampening), dt * 60f);
