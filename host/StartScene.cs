@@ -219,7 +219,9 @@ public static class StartScene
             if (text.StartsWith("new") && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
             {
                 // `new Type(...)` of a data class or asset: a list entry, a language, a profile.
-                object data = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : Activator.CreateInstance(type);
+                // A material (a renderer's asset) has no constructor without a shader.
+                object data = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type)
+                    : type == typeof(Material) ? new Material((Shader)null) : Activator.CreateInstance(type);
                 if (settings != null)
                     foreach (string s in Split(settings)) Set(data, s.Split(new[] { '=' }, 2)[0].Trim(), s.Split(new[] { '=' }, 2)[1].Trim());
                 return data;

@@ -229,10 +229,9 @@ public class GUIBuildingHud  : MonoBehaviour
 			return;
 		}
 
-		// AddResourceData receives the cost as it is stored; the cost data itself must carry the
-		// sign that makes this a deduction. Nothing happens if the town cannot afford it.
+		// Nothing happens if the town cannot afford it.
 		if(TownManager.instance.resources.HasResourceData(building.upgradeData.upgradeCost)){
-			TownManager.instance.resources.AddResourceData(building.upgradeData.upgradeCost);
+			TownManager.instance.resources.AddResourceData(building.upgradeData.upgradeCost, true);
 			building.UpgradeBuilding();
 		}
 
