@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 public class ConstructionTests
 {
-    static GameScene NewGame()
+    internal static GameScene NewGame()
     {
         var game = new GameScene();
         game.Run("click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame", "frames 60");
@@ -17,18 +17,18 @@ public class ConstructionTests
         return game;
     }
 
-    static ResourceData Resources { get { return TownManager.instance.resources; } }
-    static ControlManager Control { get { return ControlManager.instance; } }
+    internal static ResourceData Resources { get { return TownManager.instance.resources; } }
+    internal static ControlManager Control { get { return ControlManager.instance; } }
 
     // The pointer over a tile: the screen point the main camera sees it at.
-    static string Mouse(WorldMapTile t)
+    internal static string Mouse(WorldMapTile t)
     {
         Vector3 p = Camera.main.WorldToScreenPoint(t.position);
         return FormattableString.Invariant($"mouse {p.x} {p.y}");
     }
 
     // The construction panel's button of that building.
-    static string Option(BuildingType type)
+    internal static string Option(BuildingType type)
     {
         List<GUIBuildingConstructOption> options = Object.FindObjectsOfType<GUIBuildingConstructOption>().ToList();
         return "click GUIBuildingConstructOption.OnClick " + options.FindIndex(o => o.building.typeReference == type);
@@ -37,17 +37,17 @@ public class ConstructionTests
     static Building Prefab(BuildingType type) { return Global.instance.buildings.GetBuilding(type); }
 
     // Free territory tiles, nearest to the keep first.
-    static IEnumerable<WorldMapTile> FreeTiles()
+    internal static IEnumerable<WorldMapTile> FreeTiles()
     {
         Vector3 keep = TownManager.instance.keep.centerPosition;
         return TownManager.instance.territoryTiles.Where(t => t.IsEmpty() && !t.isBorderTile && !t.fertile)
             .OrderBy(t => Vector3.Distance(t.position, keep));
     }
 
-    static WorldMapTile Near(WorldMapTile t, int dq, int dr) { return WorldMapManager.instance.mapNav.NodeAt<WorldMapTile>(t.q + dq, t.r + dr); }
+    internal static WorldMapTile Near(WorldMapTile t, int dq, int dr) { return WorldMapManager.instance.mapNav.NodeAt<WorldMapTile>(t.q + dq, t.r + dr); }
 
     // A free tile whose neighbours are free too, so any footprint up to 2x2 fits.
-    static WorldMapTile OpenTile()
+    internal static WorldMapTile OpenTile()
     {
         return FreeTiles().First(t => WorldMapManager.instance.GetTilesAroundSimple(t, 1).All(n => n.IsEmpty() && n.territory && !n.fertile));
     }
@@ -64,7 +64,7 @@ public class ConstructionTests
         return OpenTile();
     }
 
-    static Building Place(GameScene game, BuildingType type, WorldMapTile tile)
+    internal static Building Place(GameScene game, BuildingType type, WorldMapTile tile)
     {
         game.Run(Option(type), Mouse(tile), "frames 1", "press Mouse0");
         return tile.building;

@@ -1,0 +1,263 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static ConstructionTests;
+using Object = UnityEngine.Object;
+
+public class EconomyTests
+{
+    // The town left running: frames in steps until the condition holds or the budget is spent.
+    static void RunUntil(GameScene game, System.Func<bool> done, int frames)
+    {
+        for (int i = 0; i < frames && !done(); i += 10) game.Run("frames 10");
+    }
+
+    static WorldMapTile TileBeside(System.Func<WorldMapTile, bool> near)
+    {
+        return FreeTiles().First(t => WorldMapManager.instance.GetTilesAroundSimple(t, 1).Any(near)
+            && WorldMapManager.instance.GetTilesAroundSimple(t, 1).Count(n => n.IsEmpty() && n.territory) >= 3);
+    }
+
+    // A click on the building's tile that lies farthest from its entrance, where people gather.
+    static void Click(GameScene game, Building b)
+    {
+        WorldMapTile tile = b.occupyingTiles.OrderBy(t => Vector3.Distance(t.position, b.entrancePosition)).Last();
+        game.Run(Mouse(tile), "frames 1", "press Mouse0", "frames 1");
+        Assert.Equal(b, ControlManager.instance.selectedBuilding);
+    }
+
+    // A free tile with two more free tiles east of it.
+    static WorldMapTile RowOfThree()
+    {
+        return FreeTiles().First(t => Near(t, 1, 0).IsEmpty() && Near(t, 2, 0).IsEmpty() && Near(t, 2, 0).territory && !Near(t, 2, 0).fertile);
+    }
+
+    [Fact]
+    public void TheWoodcutterFellsTreesAndDeliversWood()
+    {
+        using (var game = NewGame())
+        {
+            WorldMapTile tile = TileBeside(n => n.resourceDeposit && n.resourceDeposit.depositType == ResourceDepositType.Trees);
+            Building hut = Place(game, BuildingType.WoodcutterHut, tile);
+            game.Run("press Mouse1");
+            Character worker = hut.workerData.worker;
+            Assert.NotNull(worker);
+            Assert.Equal(hut, worker.home);
+            int wood = Resources.wood;
+            int trees = hut.jobTiles.Where(t => t.resourceDeposit && t.resourceDeposit.depositType == ResourceDepositType.Trees).Sum(t => t.resourceDeposit.resourceAmount);
+
+            TimeManager.instance.targetTimeScale = 10;
+            RunUntil(game, () => Resources.wood > wood, 500);
+            Assert.Equal(wood + 5, Resources.wood);
+            Assert.Equal(trees - 1, hut.jobTiles.Where(t => t.resourceDeposit && t.resourceDeposit.depositType == ResourceDepositType.Trees).Sum(t => t.resourceDeposit.resourceAmount));
+        }
+    }
+
+    [Fact]
+    public void AFarmMillAndBakeryTurnGrainIntoFlourIntoFood()
+    {
+        using (var game = NewGame())
+        {
+            WorldMapTile fertile = TownManager.instance.territoryTiles.First(t => t.fertile && t.IsEmpty());
+            Building field = Place(game, BuildingType.GrainField, fertile);
+            Building farm = Place(game, BuildingType.GrainFarm, FreeTiles().First(t => Mathf.Abs(t.q - fertile.q) <= 3 && Mathf.Abs(t.r - fertile.r) <= 3));
+            Place(game, BuildingType.FlourMill, OpenTile());
+            Place(game, BuildingType.Bakery, OpenTile());
+            game.Run("press Mouse1");
+            Assert.Contains(fertile, farm.jobTiles);
+            field.stats.jobStage = 4;                                     // the crop has grown
+
+            TimeManager.instance.targetTimeScale = 30;
+            ResourceData r = Resources;
+            RunUntil(game, () => r.grain > 0, 200);
+            Assert.Equal(5, r.grain);
+            Assert.Equal(0, field.stats.jobStage);                        // harvested, to be sown again
+            RunUntil(game, () => r.flour > 0, 300);
+            Assert.Equal(5, r.flour);
+            Assert.True(r.grain < 5);
+            RunUntil(game, () => r.food > 0, 300);
+            Assert.Equal(5, r.food);
+            Assert.True(r.flour < 5);
+        }
+    }
+
+    [Fact]
+    public void DeliveryAndConsumptionRules()
+    {
+        using (var game = NewGame())
+        {
+            // A mill without grain makes nothing; an upgraded woodcutter's hut delivers more.
+            Building mill = Place(game, BuildingType.FlourMill, OpenTile());
+            WorldMapTile tile = TileBeside(n => n.resourceDeposit && n.resourceDeposit.depositType == ResourceDepositType.Trees);
+            Building hut = Place(game, BuildingType.WoodcutterHut, tile);
+            game.Run("press Mouse1");
+            Assert.NotNull(mill.workerData.worker);
+            hut.UpgradeBuilding(false);
+            int wood = Resources.wood;
+            TimeManager.instance.targetTimeScale = 10;
+            RunUntil(game, () => Resources.wood > wood, 500);
+            Assert.Equal(wood + 8, Resources.wood);
+            Assert.Equal(0, Resources.flour);
+            Assert.False(mill.status.craftingReady);
+
+            // A disabled producer's worker stops and none is sent again.
+            Click(game, hut);
+            game.Run("click GUIBuildingHud.ClickToggleDisable");
+            Object.Destroy(hut.workerData.worker.gameObject);
+            wood = Resources.wood;
+            game.Run("frames 120");
+            Assert.True(hut.workerData.worker == null);
+            Assert.Equal(wood, Resources.wood);
+        }
+    }
+
+    [Fact]
+    public void HousingPaysGoldLessUpkeepShownInTheGoldPanel()
+    {
+        using (var game = NewGame())
+        {
+            Place(game, BuildingType.Housing, OpenTile());
+            Place(game, BuildingType.Housing, OpenTile());
+            Place(game, BuildingType.Barracks, OpenTile());
+            game.Run("press Mouse1", "frames 70");
+            TownStats stats = TownManager.instance.stats;
+            Assert.Equal(2, stats.goldTax);
+            Assert.Equal(2, stats.goldUpkeepBuilding);
+            Assert.Equal(0, stats.goldIncome);
+
+            Place(game, BuildingType.Housing, OpenTile());
+            game.Run("press Mouse1", "frames 70", "click GUITownResourcePanel.ToggleShowGoldInfo", "screen");
+            Assert.Equal(1, stats.goldIncome);
+            string screen = game.output.ToString();
+            Assert.Contains("[taxAmount] +3", screen);
+            Assert.Contains("[buildingUpkeepAmount] -2", screen);
+            Assert.Contains("[incomeAmount] +1", screen);
+
+            // One gold a minute of game time.
+            float gold = Resources.gold;
+            TimeManager.instance.targetTimeScale = 30;
+            game.Run("frames 120");
+            Assert.Equal(gold + 1f, Resources.gold, 1);
+        }
+    }
+
+    [Fact]
+    public void ServicesReachedByRoadRaiseHousingIncomeAndHousingUpgrades()
+    {
+        using (var game = NewGame())
+        {
+            WorldMapTile home = RowOfThree();
+            WorldMapTile gap = Near(home, 1, 0), wellTile = Near(home, 2, 0);
+            BuildingHousing house = (BuildingHousing)Place(game, BuildingType.Housing, home);
+            Building well = Place(game, BuildingType.Well, wellTile);
+            game.Run("press Mouse1", "frames 310");
+            Assert.True(house.IsInServiceRange(well));
+            Assert.Equal(0, house.incomeBonus);                           // in range, but no road
+
+            game.Run(Option(BuildingType.Road), Mouse(gap), "frames 1", "press Mouse0", "press Mouse1", "frames 310");
+            Assert.Contains(BuildingServiceType.Well, house.accessedServices);
+            Assert.Equal(1, house.incomeBonus);
+            Click(game, house);
+            game.Run("screen");
+            Assert.Contains("[taxAmount] 1 +1", game.output.ToString());
+
+            int wood = Resources.wood;
+            game.Run("click GUIBuildingCustomUIHousing.ClickUpgrade");
+            Assert.Equal(wood - 20, Resources.wood);
+            Assert.Equal(3, house.goldIncome);
+            Assert.Equal("BUILDING_NAME_HOUSING_2", house.buildingName);
+            Assert.Equal(200, house.stats.maxHealth);
+        }
+    }
+
+    [Fact]
+    public void AChapelServesWithoutARoad()
+    {
+        using (var game = NewGame())
+        {
+            WorldMapTile home = RowOfThree();
+            BuildingHousing house = (BuildingHousing)Place(game, BuildingType.Housing, home);
+            Place(game, BuildingType.Chapel, Near(home, 2, 0));
+            game.Run("press Mouse1", "frames 310");
+            Assert.Equal(3, house.incomeBonus);
+        }
+    }
+
+    [Fact]
+    public void TheBarracksRecruitsResearchesAndCancels()
+    {
+        using (var game = NewGame())
+        {
+            Resources.gold = 1000;
+            Building barracks = Place(game, BuildingType.Barracks, OpenTile());
+            game.Run("press Mouse1");
+            Click(game, barracks);
+            int squads = EntityManager.instance.allSquads.Count;
+
+            game.Run("click GUIBuildingCommandButton.OnClick 0", "click GUIBuildingCommandButton.OnClick 1", "click GUIBuildingCommandButton.OnClick 0");
+            Assert.Equal(1000 - 50 - 100 - 50, Resources.gold);
+            Assert.Equal(2, barracks.taskData.taskQueue.Count);
+            // The research, once queued, is offered no more.
+            Assert.True(barracks.taskData.tasks[1].isDisabled);
+
+            // Cancel the last queued recruit (slot 0 is the current task).
+            game.Run("click GUIBuildingTaskButton.OnClick 2");
+            Assert.Single(barracks.taskData.taskQueue);
+
+            TimeManager.instance.targetTimeScale = 10;
+            RunUntil(game, () => ResearchManager.instance.completedResearch.Contains("DRILL"), 300);
+            Assert.Equal(squads + 1, EntityManager.instance.allSquads.Count);
+            Assert.Contains("DRILL", ResearchManager.instance.completedResearch);
+            Assert.Contains(EntityManager.instance.allSquads, s => s.squadID == "MILITIA" && s.team == Team.Defender
+                && Vector3.Distance(s.transform.position, barracks.entrancePosition) < 10);
+        }
+    }
+
+    [Fact]
+    public void TheTaskQueueHoldsEightAndTheSquadLimitSendsRecruitsToTheGarrison()
+    {
+        using (var game = NewGame())
+        {
+            Resources.gold = 1000;
+            Building barracks = Place(game, BuildingType.Barracks, OpenTile());
+            game.Run("press Mouse1");
+            Click(game, barracks);
+            for (int i = 0; i < 10; i++) game.Run("click GUIBuildingCommandButton.OnClick 0");
+            Assert.Equal(8, barracks.taskData.taskQueue.Count);
+            Assert.NotNull(barracks.taskData.currentTask);
+            Assert.Equal(1000 - 9 * 50, Resources.gold);
+
+            EntityManager.instance.UpdateActivePlayerSquadCount();
+            EntityManager.instance.maxActiveSquads = EntityManager.instance.activePlayerSquadCount;
+            int squads = EntityManager.instance.allSquads.Count;
+            TimeManager.instance.targetTimeScale = 10;
+            RunUntil(game, () => TownManager.instance.keepGarrison.Count > 0, 100);
+            Assert.Single(TownManager.instance.keepGarrison);
+            Assert.Equal(squads, EntityManager.instance.allSquads.Count);
+        }
+    }
+
+    [Fact]
+    public void AGarrisonedSquadDeploysAndDisbands()
+    {
+        using (var game = NewGame())
+        {
+            Squad militia = Global.instance.characters.GetSquad("MILITIA");
+            TownManager.instance.AddSquadToKeepGarrison(militia);
+            TownManager.instance.AddSquadToKeepGarrison(militia);
+            Click(game, TownManager.instance.keep);
+            Assert.Equal(2, Object.FindObjectsOfType<GUIKeepGarrisonElement>().Length);
+            int squads = EntityManager.instance.allSquads.Count;
+
+            game.Run("hover GUIKeepGarrisonElement", "press Mouse0", "hover", "frames 2");
+            Assert.Single(TownManager.instance.keepGarrison);
+            Assert.Equal(squads + 1, EntityManager.instance.allSquads.Count);
+            Assert.Single(Object.FindObjectsOfType<GUIKeepGarrisonElement>());
+
+            game.Run("hover GUIKeepGarrisonElement", "press Mouse1", "hover", "frames 2");
+            Assert.Empty(TownManager.instance.keepGarrison);
+            Assert.Equal(squads + 1, EntityManager.instance.allSquads.Count);
+            Assert.Empty(Object.FindObjectsOfType<GUIKeepGarrisonElement>());
+        }
+    }
+}
