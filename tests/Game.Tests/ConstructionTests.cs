@@ -52,7 +52,7 @@ public class ConstructionTests
         return FreeTiles().First(t => WorldMapManager.instance.GetTilesAroundSimple(t, 1).All(n => n.IsEmpty() && n.territory && !n.fertile));
     }
 
-    static WorldMapTile TileFor(BuildingType type)
+    internal static WorldMapTile TileFor(BuildingType type)
     {
         Func<WorldMapTile, bool> beside = null;
         if (type == BuildingType.StoneQuarry) beside = n => n.resourceDeposit && n.resourceDeposit.depositType == ResourceDepositType.Stone;

@@ -260,4 +260,45 @@ public class EconomyTests
             Assert.Empty(Object.FindObjectsOfType<GUIKeepGarrisonElement>());
         }
     }
+    [Fact]
+    public void EachProducerSendsOutItsWorkerWhoGoesToWork()
+    {
+        using (var game = NewGame())
+        {
+            Resources.grain = Resources.hops = Resources.skins = Resources.iron = Resources.ale = 20;
+            var jobs = new System.Collections.Generic.Dictionary<BuildingType, System.Type>
+            {
+                { BuildingType.StoneQuarry, typeof(VillagerJobStoneMiner) }, { BuildingType.IronMine, typeof(VillagerJobIronMiner) },
+                { BuildingType.AppleOrchard, typeof(VillagerJobAppleFarmer) }, { BuildingType.PigFarm, typeof(VillagerJobPigFarmer) },
+                { BuildingType.HopsFarm, typeof(VillagerJobHopsFarmer) }, { BuildingType.FishingHut, typeof(VillagerJobFisherman) },
+                { BuildingType.Brewery, typeof(VillagerJobBrewer) }, { BuildingType.Tavern, typeof(VillagerJobInnkeeper) },
+                { BuildingType.Tannery, typeof(VillagerJobTanner) }, { BuildingType.WeaponSmithy, typeof(VillagerJobBlacksmith) },
+                { BuildingType.ArmorSmithy, typeof(VillagerJobBlacksmith) }, { BuildingType.Chapel, typeof(VillagerJobPriest) },
+            };
+            var placed = new System.Collections.Generic.List<Building>();
+            foreach (var job in jobs)
+            {
+                Building b = Place(game, job.Key, TileFor(job.Key));
+                Assert.True(b != null, job.Key.ToString());
+                placed.Add(b);
+            }
+            game.Run("press Mouse1");
+            foreach (Building b in placed)
+            {
+                Character worker = b.workerData.worker;
+                Assert.True(worker != null, b.typeReference.ToString());
+                Assert.Equal(b, worker.home);
+                Assert.NotNull(worker.GetComponent(jobs[b.typeReference]));
+            }
+
+            ResourceData before = new ResourceData();
+            before.AddResourceData(Resources);
+            TimeManager.instance.targetTimeScale = 20;
+            game.Run("frames 300");
+            Assert.All(placed, b => Assert.True(b.workerData.worker != null, b.typeReference.ToString()));
+            // Mined, fished and tanned goods come in; the pig farmer, brewer and tanner use their inputs.
+            Assert.True(Resources.stone > before.stone && Resources.food > before.food && Resources.lightArmor > before.lightArmor);
+            Assert.True(Resources.grain < before.grain && Resources.hops < before.hops && Resources.skins < before.skins);
+        }
+    }
 }
