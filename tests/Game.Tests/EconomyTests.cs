@@ -142,6 +142,27 @@ public class EconomyTests
     }
 
     [Fact]
+    public void ResidentsStayAwayWhileTheOptionDisablesThem()
+    {
+        using (var game = NewGame())
+        {
+            game.Run("press Escape", "click MainMenuScreenBase.ClickOptions", "click GUIDisableResidentsToggle.OnClick", "press Escape", "press Escape");
+            Assert.False(GameGUI.instance.mainMenuActive);
+            Assert.True(OptionsManager.instance.gameplayOptions.disableResidents);
+            Building house = Place(game, BuildingType.Housing, OpenTile());
+            game.Run("press Mouse1");
+            // The resident that moves in with the house leaves at once, and no other comes.
+            TimeManager.instance.targetTimeScale = 10;
+            game.Run("frames 300");
+            Assert.True(house.workerData.worker == null);
+
+            game.Run("press Escape", "click MainMenuScreenBase.ClickOptions", "click GUIDisableResidentsToggle.OnClick", "press Escape", "press Escape");
+            RunUntil(game, () => house.workerData.worker != null, 600);
+            Assert.True(house.workerData.worker != null);
+        }
+    }
+
+    [Fact]
     public void ServicesReachedByRoadRaiseHousingIncomeAndHousingUpgrades()
     {
         using (var game = NewGame())
