@@ -33,7 +33,8 @@ public static class StartScene
         GameObject current = null;
         foreach (string raw in lines)
         {
-            string line = raw.Split('#')[0].TrimEnd();
+            // A comment starts at a `#` that begins a word; `@NAME#n` is a reference.
+            string line = System.Text.RegularExpressions.Regex.Replace(raw, @"(^|\s)#.*$", "").TrimEnd();
             if (line.Trim().Length == 0) continue;
             string[] w = line.Trim().Split(new[] { ' ' }, 2);
             if (w[0] == "object" || w[0] == "prefab")
@@ -42,6 +43,8 @@ public static class StartScene
                 string[] def = w[1].Split(':');
                 string[] path = def[0].Trim().Split('/');
                 Transform parent = path.Length > 1 ? named[path[0]].transform : null;
+                // Naming an object made above gives it the components and values that follow (a later section's).
+                if (named.TryGetValue(path[path.Length - 1], out current)) { AddComponents(current, def.Length > 1 ? def[1] : ""); continue; }
                 current = Make(path[path.Length - 1], def.Length > 1 ? def[1] : "", parent);
                 named[current.name] = current;
                 if (w[0] == "object" && parent == null) roots.Add(current);
@@ -88,6 +91,12 @@ public static class StartScene
             if (parent is RectTransform) go.AddComponent<RectTransform>();
             go.transform.SetParent(parent, false);
         }
+        AddComponents(go, components);
+        return go;
+    }
+
+    static void AddComponents(GameObject go, string components)
+    {
         var listed = new List<Type>();
         foreach (string c in components.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
         {
@@ -98,7 +107,6 @@ public static class StartScene
             listed.Add(t);
             made.Add(added ?? go.AddComponent(t));
         }
-        return go;
     }
 
     // A component made while wiring: its type's values, the settings given, then placeholders.

@@ -120,10 +120,6 @@ public class TownManager : MonoBehaviour
 	{
 		if (lordSquad != null)
 		{
-			// Also picks up the lord of a loaded game.
-			if (lordSquad.leader != null && lordSquad.leader.status.isAlive)
-				EntityManager.instance.player = lordSquad.leader;
-
 			lordRespawnTimer = lordRespawnDelay;
 			return;
 		}

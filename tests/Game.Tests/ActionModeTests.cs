@@ -1,0 +1,158 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ActionModeTests
+{
+    static LordItem Item(string id) { return Global.instance.items.GetLordItem(id); }
+
+    // A new game with the lord selected through his status panel, then the toggle key.
+    static Character EnterActionMode(GameScene game, bool equipSkills = false)
+    {
+        game.Run("click MainMenuScreenBase.ClickNewGame");
+        if (equipSkills)
+        {
+            LordInventory inventory = PlayerManager.instance.lordInventory;
+            inventory.EquipItem(Item("HOLY_SWORD"), 0);
+            inventory.EquipItem(Item("SMASH_WAVE"), 1);
+            inventory.EquipItem(Item("FIRE_SWORD"), 2);
+        }
+        game.Run("click MainMenuScreenNewGame.ClickStartGame", "frames 60",
+                 "click GUILordStatusPanel.OnClick", "press Tab", "frames 2");
+        return TownManager.instance.lordSquad.leader;
+    }
+
+    [Fact]
+    public void ToggleKeySwitchesBetweenTacticalAndActionMode()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Assert.Equal(ControlMode.ActionMode, ControlManager.instance.controlMode);
+            Assert.Equal(lord, EntityManager.instance.player);
+            Assert.True(GameGUI.instance.actionUI.gameObject.activeSelf);
+            Assert.False(lord.charAI.enabled);
+            // The action camera takes over and orbits the lord.
+            CameraControl cam = CameraControl.instance;
+            Assert.True(cam.orbitCamAction.enabled);
+            Assert.False(cam.orbitCamTactical.enabled);
+            Assert.True(Vector3.Distance(Camera.main.transform.position, lord.transform.position) < 15f);
+            game.Run("screen");
+            Assert.Contains("[healthText] 500 / 500", game.output.ToString());
+
+            game.Run("press Tab", "frames 2");
+            Assert.Equal(ControlMode.TacticalMode, ControlManager.instance.controlMode);
+            Assert.Null(EntityManager.instance.player);
+            Assert.False(GameGUI.instance.actionUI.gameObject.activeSelf);
+            Assert.True(lord.charAI.enabled);
+            Assert.True(cam.orbitCamTactical.enabled);
+            Assert.False(cam.orbitCamAction.enabled);
+        }
+    }
+
+    [Fact]
+    public void MovementKeysMoveTheLord()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Vector3 start = lord.transform.position;
+            game.Run("down W", "frames 60", "up W", "frames 1");
+            Assert.True(Vector3.Distance(start, lord.transform.position) > 1f);
+        }
+    }
+
+    // A bandit squad beside the lord, its leader right in front of him.
+    static Character EnemyInFront(GameScene game, Character lord)
+    {
+        Squad bandits = Object.Instantiate(Global.instance.characters.GetSquad("BANDIT"), lord.transform.position, Quaternion.identity);
+        bandits.team = Team.Attacker;
+        game.Run("frames 2");
+        Character enemy = bandits.leader;
+        PlaceInFront(lord, enemy);
+        return enemy;
+    }
+
+    static void PlaceInFront(Character lord, Character enemy)
+    {
+        enemy.transform.position = lord.transform.position + CameraControl.GetCameraFacingDirection() * 1.5f;
+    }
+
+    [Fact]
+    public void AnAttackNearAnEnemyHurtsIt()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Character enemy = EnemyInFront(game, lord);
+            float health = enemy.stats.health;
+            game.Run("press Mouse0", "frames 50");
+            Assert.True(enemy.stats.health < health);
+        }
+    }
+
+    [Fact]
+    public void BlockReducesAHit()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Character enemy = EnemyInFront(game, lord);
+            HitData hit = new HitData { character = enemy, hitDamage = new HitDamage { damage = 50 } };
+
+            float health = lord.stats.health;
+            lord.charAct.GetHit(hit);
+            float unblocked = health - lord.stats.health;
+
+            game.Run("down LeftAlt", "frames 2");
+            Assert.True(lord.playerControl.isBlocking);
+            health = lord.stats.health;
+            lord.charAct.GetHit(hit);
+            float blocked = health - lord.stats.health;
+            Assert.Equal(50f, unblocked);
+            Assert.Equal(10f, blocked);
+        }
+    }
+
+    [Fact]
+    public void AbilityAndBothSpecialsFireAndShowTheirCooldowns()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game, true);
+            Character enemy = EnemyInFront(game, lord);
+            AbilityScript ability = lord.equipment.ability;
+            Assert.NotNull(ability);
+
+            // The ability waits for the left button to aim it, then strikes.
+            game.Run("press Alpha1", "frames 1");
+            Assert.Equal(ability, ControlManager.instance.castAbility);
+            float health = enemy.stats.health;
+            game.Run("press Mouse0", "frames 90");
+            Assert.Null(ControlManager.instance.castAbility);
+            Assert.True(ability.onCooldown);
+            Assert.True(enemy.stats.health < health);
+
+            // The smash sends a wave ahead; the fire sword strikes harder.
+            health = enemy.stats.health;
+            PlaceInFront(lord, enemy);
+            game.Run("press Alpha2", "frames 40");
+            Assert.True(lord.playerControl.specialAttack1.onCooldown);
+            Assert.NotNull(Object.FindObjectOfType<LordSmashWave>());
+            game.Run("frames 50");
+            Assert.True(enemy.stats.health < health);
+            health = enemy.stats.health;
+            PlaceInFront(lord, enemy);
+            game.Run("press Alpha3", "frames 90");
+            Assert.True(lord.playerControl.specialAttack2.onCooldown);
+            Assert.True(enemy.stats.health < health);
+
+            game.Run("screen");
+            string screen = game.output.ToString();
+            foreach (float cooldown in new[] { ability.cooldown, lord.playerControl.specialAttack1.cooldown, lord.playerControl.specialAttack2.cooldown })
+            {
+                Assert.Contains("[cooldownText] " + Mathf.CeilToInt(cooldown), screen);
+            }
+        }
+    }
+}
