@@ -45,6 +45,7 @@ public class CharacterAction : MonoBehaviour
 		{
 			UpdateAttacks();
 		}
+		InteractLogic();
 	}
 
 	/// <summary>

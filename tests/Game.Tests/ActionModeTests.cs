@@ -155,4 +155,158 @@ public class ActionModeTests
             }
         }
     }
+
+    [Fact]
+    public void TheLordInteractsWithWhatTheCrosshairIsOn()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            GameObject well = new GameObject("Well");
+            well.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+            well.transform.position = lord.transform.position + CameraControl.GetCameraFacingDirection() * 2.5f;
+            InteractObject obj = well.AddComponent<InteractObject>();
+            obj.objectName = "OBJECT_WELL";
+            obj.interactText = "INTERACT_DRINK";
+            obj.interactTime = 1;
+
+            game.Run("frames 2", "screen");
+            Assert.Equal(obj, ControlManager.instance.hoverInteractObject);
+            Assert.Contains("[nameText] OBJECT_WELL", game.output.ToString());
+            Assert.Contains("[interactText] INTERACT_DRINK", game.output.ToString());
+
+            // A timed interaction runs its time, then ends.
+            game.Run("press E", "frames 30");
+            Assert.Equal(obj, lord.charAct.currentInteraction);
+            Assert.InRange(lord.charAct.interactionProgress, 0.4f, 0.6f);
+            game.Run("frames 40");
+            Assert.Null(lord.charAct.currentInteraction);
+
+            // Out of reach, nothing is offered.
+            well.transform.position += CameraControl.GetCameraFacingDirection() * 10f;
+            game.Run("frames 2");
+            Assert.Null(ControlManager.instance.hoverInteractObject);
+        }
+    }
+
+    [Fact]
+    public void TheDeadLordReturnsAndCanBeTakenAgain()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Character enemy = EnemyInFront(game, lord);
+            TownManager.instance.lordRespawnDelay = 5;
+            lord.charAct.GetHit(new HitData { character = enemy, hitDamage = new HitDamage { damage = 1000 } });
+            game.Run("frames 2", "screen");
+            Assert.False(lord.status.isAlive);
+            // Action mode stays until the player leaves it, with a hint on how to.
+            Assert.Equal(ControlMode.ActionMode, ControlManager.instance.controlMode);
+            Assert.Contains("EXIT_ACTION_MODE", game.output.ToString());
+
+            game.Run("press Tab", "frames 2");
+            Assert.Equal(ControlMode.TacticalMode, ControlManager.instance.controlMode);
+            game.Run("frames 320");
+            Character next = TownManager.instance.lordSquad.leader;
+            Assert.True(next.status.isAlive);
+            Assert.NotEqual(lord, next);
+
+            game.Run("click GUILordStatusPanel.OnClick", "press Tab", "frames 2");
+            Assert.Equal(next, EntityManager.instance.player);
+        }
+    }
+
+    static bool InState(Character c, string state) { return c.animator.GetCurrentAnimatorStateInfo(0).IsName(state); }
+
+    [Fact]
+    public void APressEarlyInASwingIsDroppedOneLaterChainsTheCombo()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Character enemy = EnemyInFront(game, lord);
+            float health = enemy.stats.health;
+
+            // Within the first quarter second of a swing a press is neither taken nor queued.
+            game.Run("press Mouse0", "frames 4", "press Mouse0", "frames 60");
+            Assert.False(InState(lord, "Attack1b"));
+            Assert.False(lord.status.isAttacking);
+            Assert.Equal(health - 20, enemy.stats.health);
+
+            // Later in the swing it is queued and chains into the second swing, which hits again.
+            PlaceInFront(lord, enemy);
+            game.Run("press Mouse0", "frames 16", "press Mouse0", "frames 10");
+            Assert.True(InState(lord, "Attack1b"));
+            game.Run("frames 40");
+            Assert.Equal(health - 60, enemy.stats.health);
+        }
+    }
+
+    [Fact]
+    public void BlockingHoldsTheLordAndHisSword()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Vector3 start = lord.transform.position;
+            game.Run("down LeftAlt", "frames 1", "down W", "press Mouse0", "frames 30");
+            Assert.False(lord.status.isAttacking);
+            Assert.Equal(start, lord.transform.position);
+            game.Run("up LeftAlt", "frames 10", "up W");
+            Assert.NotEqual(start, lord.transform.position);
+        }
+    }
+
+    [Fact]
+    public void DashCostsStaminaAndWaitsForItsCooldown()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            float stamina = lord.stats.stamina;
+            game.Run("press X", "frames 1");
+            Assert.True(lord.playerControl.isDashing);
+            Assert.True(lord.stats.stamina < stamina);
+            game.Run("frames 30", "press X", "frames 1");
+            Assert.False(lord.playerControl.isDashing);
+            game.Run("frames 20", "press X", "frames 1");
+            Assert.True(lord.playerControl.isDashing);
+        }
+    }
+
+    [Fact]
+    public void AttackGroundHurtsAnEnemyInFront()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            Character enemy = EnemyInFront(game, lord);
+            float health = enemy.stats.health;
+            game.Run("press G", "frames 60");
+            Assert.True(enemy.stats.health < health);
+        }
+    }
+
+    [Fact]
+    public void AbilityAndSpecialsAreRefusedWhileOnCooldown()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game, true);
+            SpecialAttack smash = lord.playerControl.specialAttack1;
+            game.Run("press Alpha2", "frames 70");
+            float left = smash.cooldown;
+            game.Run("press Alpha2", "frames 2");
+            Assert.False(InState(lord, "SkillSmash"));
+            Assert.True(smash.cooldown < left);
+            Assert.True(Object.FindObjectsOfType<GUIPlayerHudSpecialAttackElement>().First(e => e.specialAttackNumber == 1).cooldownPanel.activeSelf);
+            Assert.False(Object.FindObjectsOfType<GUIPlayerHudSpecialAttackElement>().First(e => e.specialAttackNumber == 2).cooldownPanel.activeSelf);
+
+            AbilityScript ability = lord.equipment.ability;
+            game.Run("press Alpha1", "frames 1", "press Mouse0", "frames 80");
+            Assert.True(ability.onCooldown);
+            game.Run("press Alpha1", "frames 1");
+            Assert.Null(ControlManager.instance.castAbility);
+        }
+    }
 }
