@@ -27,7 +27,13 @@ public class ActionModeTests
     {
         using (var game = new GameScene())
         {
-            Character lord = EnterActionMode(game);
+            game.Run("click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame", "frames 60");
+            // In tactical mode nobody is under direct control; the lord's AI obeys orders.
+            Character lord = TownManager.instance.lordSquad.leader;
+            Assert.Null(EntityManager.instance.player);
+            Assert.True(lord.charAI.enabled);
+
+            game.Run("click GUILordStatusPanel.OnClick", "press Tab", "frames 2");
             Assert.Equal(ControlMode.ActionMode, ControlManager.instance.controlMode);
             Assert.Equal(lord, EntityManager.instance.player);
             Assert.True(GameGUI.instance.actionUI.gameObject.activeSelf);
@@ -86,7 +92,12 @@ public class ActionModeTests
             Character lord = EnterActionMode(game);
             Character enemy = EnemyInFront(game, lord);
             float health = enemy.stats.health;
-            game.Run("press Mouse0", "frames 50");
+            // The sword's trail shows while its collider is live.
+            GameObject trail = lord.GetComponent<CharacterScriptLord>().weapTrail.trailObject;
+            game.Run("press Mouse0", "frames 16");
+            Assert.True(trail.activeSelf);
+            game.Run("frames 34");
+            Assert.False(trail.activeSelf);
             Assert.True(enemy.stats.health < health);
         }
     }
