@@ -313,11 +313,35 @@ public class ActionModeTests
             Assert.True(Object.FindObjectsOfType<GUIPlayerHudSpecialAttackElement>().First(e => e.specialAttackNumber == 1).cooldownPanel.activeSelf);
             Assert.False(Object.FindObjectsOfType<GUIPlayerHudSpecialAttackElement>().First(e => e.specialAttackNumber == 2).cooldownPanel.activeSelf);
 
+            // The right button drops a pending cast, and it does not swing either.
             AbilityScript ability = lord.equipment.ability;
+            game.Run("press Alpha1", "frames 1", "press Mouse1", "frames 2");
+            Assert.Null(ControlManager.instance.castAbility);
+            Assert.False(ability.onCooldown);
+            Assert.False(lord.status.isAttacking);
+
             game.Run("press Alpha1", "frames 1", "press Mouse0", "frames 80");
             Assert.True(ability.onCooldown);
             game.Run("press Alpha1", "frames 1");
             Assert.Null(ControlManager.instance.castAbility);
+        }
+    }
+
+    [Fact]
+    public void TheToggleKeyNeedsOneOwnSquadWhoseLeaderCanBeControlled()
+    {
+        using (var game = new GameScene())
+        {
+            game.Run("click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame", "frames 60");
+            game.Run("press Tab", "frames 2");
+            Assert.Equal(ControlMode.TacticalMode, ControlManager.instance.controlMode);
+
+            // The start squad's militia have no player control.
+            Squad militia = EntityManager.instance.allSquads.First(s => s.squadID == "MILITIA");
+            ControlManager.instance.SelectSingleSquad(militia);
+            game.Run("press Tab", "frames 2");
+            Assert.Equal(ControlMode.TacticalMode, ControlManager.instance.controlMode);
+            Assert.Null(ControlManager.instance.targetControlCharacter);
         }
     }
 }
