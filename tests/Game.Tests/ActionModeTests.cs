@@ -344,4 +344,18 @@ public class ActionModeTests
             Assert.Null(ControlManager.instance.targetControlCharacter);
         }
     }
+
+    [Fact]
+    public void OutOfActionModeTheLordFightsWithHisOwnAttacks()
+    {
+        using (var game = new GameScene())
+        {
+            game.Run("click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame", "frames 60");
+            Character lord = TownManager.instance.lordSquad.leader;
+            Character enemy = EnemyInFront(game, lord);
+            float health = enemy.squad.stats.health;
+            game.Run("frames 300");
+            Assert.True(enemy.squad.stats.health < health);
+        }
+    }
 }
