@@ -433,6 +433,7 @@ public class InvasionTests
             Assert.Equal(1, Invasion.currentWave);
             Assert.Equal(invaders, EntityManager.instance.allSquads.Count(s => s.isInvader && s.team == Team.Attacker));
             Assert.Equal(left, Invasion.invasionForce.Count);
+            Assert.Single(EntityManager.instance.allNeutralCamps, c => c.mysteriousCave && c.inactive);
             ClearWave(game);
             Assert.Equal(2, Invasion.currentWave);
         }
