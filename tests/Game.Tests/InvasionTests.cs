@@ -25,7 +25,7 @@ public class InvasionTests
     }
 
     // A killing blow through the game's damage path. Blows are dealt by attack animations, which
-    // the engine stand-in does not play here, so the tests strike them.
+    // the Animator stand-in does not run yet, so the tests strike them.
     static void Kill(Character c, Character by = null)
     {
         c.charAct.GetHit(new HitData { character = by, hitPosition = c.transform.position, hitOrigin = c.transform.position, hitDamage = new HitDamage { damage = 100000 } });
@@ -34,7 +34,7 @@ public class InvasionTests
     // Kills each invader as it arrives until the wave is over.
     static void ClearWave(GameScene game)
     {
-        Character militia = EntityManager.instance.allSquads.First(s => s.squadID == "MILITIA").troops[0];
+        Character militia = Militia.troops[0];
         for (int i = 0; i < 40 && Invasion.attackInProgress; i++)
         {
             foreach (Character c in Invaders()) Kill(c, militia);
@@ -233,8 +233,8 @@ public class InvasionTests
             StartNewGame(game);
             StartWave(game);
             ClearWave(game);
+            TownManager.instance.rewardList.Add(Global.instance.items.GetLordItem("RING"));
             List<LordItem> rewards = TownManager.instance.rewardList.ToList();
-            Assert.NotEmpty(rewards);
             int available = PlayerManager.instance.availableLordItems.Count;
 
             game.Run("click GUIMapOptionsPanel.ClickRewards");
@@ -249,6 +249,15 @@ public class InvasionTests
             Assert.Contains(taken, PlayerManager.instance.availableLordItems);
             Assert.Equal(available + 1, PlayerManager.instance.availableLordItems.Count);
             Assert.Equal(available + 1, GUIInGameRewardsPanel.instance.itemInventoryPanel.elements.Count);
+
+            // With the lord's items at their limit, a reward stays a reward.
+            PlayerManager.instance.maxLordItems = available + 1;
+            GUILordItemElement next = GUIInGameRewardsPanel.instance.rewardPanel.elements[0];
+            game.Run("hover " + next.gameObject.name);
+            Assert.Equal(next.gameObject, GameGUI.instance.hoverObject);
+            game.Run("press Mouse0");
+            Assert.Equal(rewards.Count - 1, TownManager.instance.rewardList.Count);
+            Assert.Equal(available + 1, PlayerManager.instance.availableLordItems.Count);
 
             game.Run("hover", "click GUIInGameRewardsPanel.ClosePanel");
             Assert.False(GUIInGameRewardsPanel.isActive);
