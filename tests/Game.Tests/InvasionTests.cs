@@ -80,6 +80,7 @@ public class InvasionTests
             game.Run("frames 420");
             Assert.All(invaders, s => Assert.Equal(TownManager.instance.keep, s.invaderAttackGoal));
             Assert.True(invaders.Max(s => Vector3.Distance(s.troops[0].transform.position, keep)) < start - 5);
+            Assert.Equal(MusicTrackType.Attack, MusicSoundManager.instance.currentTrack.trackType);
         }
     }
 
@@ -137,7 +138,10 @@ public class InvasionTests
             Squad boss = Invasion.invasionForce.Last();
             Assert.Equal(SquadTier.Boss, boss.tier);
             Assert.Equal(Invasion.currentBoss, boss);
+            Invasion.invasionForce = new List<Squad> { boss };
             StartWave(game);
+            game.Run("frames 160");
+            Assert.Equal(MusicTrackType.Boss, MusicSoundManager.instance.currentTrack.trackType);
             ClearWave(game);
             game.Run("screen");
             Assert.Contains("[text] BOSS_DEFEATED_MESSAGE", game.output.ToString());
@@ -282,6 +286,7 @@ public class InvasionTests
             StartNewGame(game);
             ClearFinalWave(game);
             Assert.True(GameManager.instance.victoryInProgress);
+            Assert.Equal(MusicTrackType.Victory, MusicSoundManager.instance.currentTrack.trackType);
             Assert.NotEmpty(Object.FindObjectsOfType<Firework>());
             Assert.False(GUIDebriefScreen.isActive);
 
@@ -361,6 +366,7 @@ public class InvasionTests
             Assert.True(GameManager.instance.gameEnded);
             Assert.True(GUIDebriefScreen.isActive);
             Assert.True(GUIDebriefScreen.instance.isDefeat);
+            Assert.Equal(MusicTrackType.Defeat, MusicSoundManager.instance.currentTrack.trackType);
             Assert.Contains("[titleText] DEBRIEF_DEFEAT_NAME", game.output.ToString());
             Assert.Contains("[buildingsLostText] 1", game.output.ToString());
             Assert.True(GUIDebriefScreen.instance.screenVictory.defeatButtons.activeSelf);
