@@ -153,10 +153,12 @@ public class InvasionTests
 
             // Five seconds later the stage message names the next stage's boss.
             Invasion.stageMessage.Hide();
-            game.Run("frames 310", "screen");
+            game.Run("frames 310");
+            int shown = game.output.ToString().Length;
+            game.Run("screen");
             Assert.False(Invasion.stageEndMessage.gameObject.activeSelf);
             Assert.True(Invasion.stageMessage.gameObject.activeSelf);
-            Assert.Contains("[bossText] SQUAD_NAME_WARLORD", game.output.ToString());
+            Assert.Contains("[bossText] SQUAD_NAME_WARLORD", game.output.ToString().Substring(shown));
         }
     }
 
