@@ -105,7 +105,7 @@ public static class StartScene
             // A type named twice gets two components; one that a RequireComponent added is reused.
             Component added = listed.Contains(t) ? null : go.GetComponent(t);
             listed.Add(t);
-            made.Add(added ?? go.AddComponent(t));
+            if (added == null || !made.Contains(added)) made.Add(added ?? go.AddComponent(t));
         }
     }
 
