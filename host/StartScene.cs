@@ -38,6 +38,8 @@ public static class StartScene
             string[] w = line.Trim().Split(new[] { ' ' }, 2);
             if (w[0] == "object" || w[0] == "prefab")
             {
+                // `prefab Name` alone takes up an object named before, for more values on it.
+                if (!w[1].Contains(':') && named.TryGetValue(w[1].Trim(), out GameObject again)) { current = again; continue; }
                 // `object Parent/Name: ...` makes a child of an object named before.
                 string[] def = w[1].Split(':');
                 string[] path = def[0].Trim().Split('/');

@@ -524,7 +524,7 @@ public class Squad : MonoBehaviour
 
 		if (applyCost)
 		{
-			TownManager.instance.resources.AddResourceData(reinforcementData.cost);
+			TownManager.instance.resources.AddResourceData(reinforcementData.cost, true);
 		}
 	}
 

@@ -120,10 +120,8 @@ public class TownManager : MonoBehaviour
 	{
 		if (lordSquad != null)
 		{
-			// Also picks up the lord of a loaded game.
-			if (lordSquad.leader != null && lordSquad.leader.status.isAlive)
-				EntityManager.instance.player = lordSquad.leader;
-
+			// The player is set by ControlManager in action mode only: in tactical mode the lord
+			// obeys orders through his AI.
 			lordRespawnTimer = lordRespawnDelay;
 			return;
 		}
@@ -136,7 +134,6 @@ public class TownManager : MonoBehaviour
 		}
 	}
 
-	// The troops spawn in Squad.Start, so the player is set later by LordLogic.
 	public Squad SpawnLordSquad()
 	{
 		if (lordSquad != null)

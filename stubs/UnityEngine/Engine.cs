@@ -205,6 +205,7 @@ namespace UnityEngine
             CallAll("Update");
             RunInvocations();
             RunCoroutines(false, false);
+            Animator.StepAll();
             CallAll("LateUpdate");
             RunCoroutines(true, false);
             foreach (Action a in onFrameEnd.ToArray()) a();

@@ -36,9 +36,29 @@ namespace UnityEngine
         public bool IsTag(string tag) { return tagHash != 0 && Animator.StringToHash(tag) == tagHash; }
     }
 
+    // The controller asset, kept plain: states entered when their trigger is set (from the state named in `from`,
+    // else from any state), played for `length` seconds of the animator's clock and then left for the entry state.
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+        public List<AnimatorState> states { get; set; } = new List<AnimatorState>();
+    }
+
+    public class AnimatorState
+    {
+        public string name = "", tag = "", trigger = "", from = "";
+        public float length = 1f;
+        public List<AnimationEvent> events = new List<AnimationEvent>();
+    }
+
+    // Calls its function on the animator's object when the state's clock passes its time.
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName = "";
+        public int intParameter;
+        public float floatParameter;
+        public string stringParameter = "";
     }
 
     public class Animator : Behaviour
@@ -48,7 +68,11 @@ namespace UnityEngine
             public int shortHash, fullHash;
             public float time, lastUpdate;
             public float weight;
+            public float eventTime;
         }
+
+        static readonly List<Animator> all = new List<Animator>();
+        public Animator() { all.Add(this); }
 
         // Parameter tables are readonly so Instantiate leaves each clone its own (engine types copy their other fields).
         readonly Dictionary<string, AnimatorControllerParameterType> types = new Dictionary<string, AnimatorControllerParameterType>();
@@ -147,12 +171,72 @@ namespace UnityEngine
             s.shortHash = shortHash; s.fullHash = fullHash;
             if (!float.IsNegativeInfinity(normalizedTime)) s.time = normalizedTime;
             else if (!same) s.time = 0f;
+            s.eventTime = s.time;
+        }
+
+        AnimatorState StateOf(LayerState s)
+        {
+            if (runtimeAnimatorController == null || s.shortHash == 0) return null;
+            return runtimeAnimatorController.states.Find(x => StringToHash(x.name) == s.shortHash);
+        }
+
+        // Called by the engine after Update, as Unity's animation update: events, the end of a state, transitions.
+        internal static void StepAll()
+        {
+            all.RemoveAll(a => a.destroyed);
+            foreach (Animator a in all.ToArray())
+                if (!a.destroyed && a.enabled && a.runtimeAnimatorController != null && a.gameObject.activeInHierarchy && a.gameObject.inScene) a.Step();
+        }
+
+        void Step()
+        {
+            LayerState s = Layer(0);
+            AnimatorState current = StateOf(s);
+            if (current != null)
+            {
+                bool ended = s.time >= current.length;
+                float end = Mathf.Min(s.time, current.length);
+                foreach (AnimationEvent e in current.events)
+                    if (e.time >= s.eventTime && (e.time < end || (ended && e.time <= end))) Fire(e);
+                s.eventTime = end;
+                if (ended && StateOf(s) == current)
+                {
+                    Enter(0, 0, 0, 0f);
+                    current = null;
+                }
+            }
+            string from = current != null ? current.name : "";
+            AnimatorState next = runtimeAnimatorController.states
+                .Where(x => x.trigger != "" && Value(x.trigger) != 0f && (x.from == "" || x.from == from))
+                .OrderBy(x => x.from == "" ? 1 : 0).FirstOrDefault();
+            if (next == null) return;
+            ResetTrigger(next.trigger);
+            Play(next.name, 0, 0f);
+        }
+
+        void Fire(AnimationEvent e)
+        {
+            foreach (Component c in gameObject.GetComponents<Component>())
+            {
+                if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
+                var m = Lifecycle.FindMethod(c.GetType(), e.functionName);
+                if (m == null) continue;
+                var ps = m.GetParameters();
+                object arg = ps.Length == 0 ? null : ps[0].ParameterType == typeof(int) ? e.intParameter
+                    : ps[0].ParameterType == typeof(float) ? e.floatParameter : (object)e.stringParameter;
+                try { m.Invoke(c, ps.Length == 0 ? null : new[] { arg }); }
+                catch (System.Reflection.TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+            }
         }
 
         // Clips have no length here, so normalizedTime counts seconds of the state's clock (a length of 1).
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             LayerState s = Layer(layerIndex);
+            AnimatorState st = layerIndex <= 0 ? StateOf(s) : null;
+            if (st != null)
+                return new AnimatorStateInfo { shortNameHash = s.shortHash, fullPathHash = s.fullHash, tagHash = st.tag != "" ? StringToHash(st.tag) : 0,
+                    normalizedTime = st.length > 0f ? s.time / st.length : 1f, length = st.length, speed = speed };
             return new AnimatorStateInfo { shortNameHash = s.shortHash, fullPathHash = s.fullHash, normalizedTime = s.time, length = 1f, speed = speed, loop = true };
         }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
