@@ -125,7 +125,7 @@ public class SquadTests
         {
             Squad bandits = SpawnEnemy(new Vector3(5, 0, 32));
             game.Run(Troop(Militia), "press Mouse0", Troop(bandits), "press Mouse1");
-            Assert.True(bandits == Militia.command.attackTarget, string.Join(",", Control.selectedSquads) + " hover " + Control.hoverSquad + " over " + GameGUI.instance.isOverGUI + " " + GameGUI.instance.hoverObject + " " + Input.mousePosition + " " + string.Join(";", Physics.RaycastAll(Camera.main.ScreenPointToRay(Input.mousePosition), 1000f).Select(h => h.collider.name + "/" + h.collider.GetComponentInParent<Character>()?.squad)) + " mode " + Control.controlMode + " stopped " + GameManager.instance.gameStopped + " cast " + Control.castAbility);
+            Assert.Equal(bandits, Militia.command.attackTarget);
 
             game.Run("frames 900");
             Assert.True(bandits.troops.Count < 6, "bandits " + bandits.troops.Count);
@@ -142,7 +142,7 @@ public class SquadTests
         using (var game = NewGame())
         {
             game.Run(Troop(Lord), "press Mouse0", Mouse(new Vector3(40, 0, 5)), "press Mouse1", "frames 30");
-            Assert.True(Vector3.zero != Lord.command.movePosition, string.Join(",", Control.selectedSquads) + " " + Lord.leader.transform.position);
+            Assert.NotEqual(Vector3.zero, Lord.command.movePosition);
             game.Run("click GUISquadCommandPanel.ClickStop");
             Assert.Equal(Vector3.zero, Lord.command.movePosition);
 
@@ -202,6 +202,55 @@ public class SquadTests
             Assert.Equal(6, Militia.troopCount);
             Assert.Equal(0, Militia.reinforcementData.amount);
             Assert.Equal(90f, TownManager.instance.resources.gold);
+        }
+    }
+
+    [Fact]
+    public void HitRulesBlockGroundedVeterancyAndResistance()
+    {
+        using (var game = NewGame())
+        {
+            Squad bandits = SpawnEnemy(new Vector3(-30, 0, 30));
+            Character attacker = bandits.leader, target = Militia.troops.First(t => !t.traits.isCaptain);
+            System.Func<HitData> hit = () => new HitData { character = attacker, hitDamage = new HitDamage { damage = 10 } };
+            Assert.Equal(10f, target.stats.GetHitResult(hit()).damage.damage, 3);
+
+            // A sure block takes the damage down to a fifth; an unblockable hit gets through.
+            target.stats.blockChance = 100;
+            HitResult blocked = target.stats.GetHitResult(hit());
+            Assert.Equal(HitOutcome.Block, blocked.outcome);
+            Assert.Equal(2f, blocked.damage.damage, 3);
+            HitData unblockable = hit();
+            unblockable.unblockable = true;
+            Assert.Equal(HitOutcome.Hit, target.stats.GetHitResult(unblockable).outcome);
+
+            // A grounded target cannot block, and a ground attack deals it four times the damage.
+            target.status.isGrounded = true;
+            HitData ground = hit();
+            ground.hitDamage.groundAttack = true;
+            HitResult grounded = target.stats.GetHitResult(ground);
+            Assert.Equal(HitOutcome.Hit, grounded.outcome);
+            Assert.Equal(40f, grounded.damage.damage, 3);
+            Assert.Equal(10f, ground.hitDamage.damage);
+            target.status.isGrounded = false;
+            target.stats.blockChance = 0;
+
+            // A veteran attacker hits 20 % harder, an elite defender takes 30 % less; invaders have no veterancy.
+            bandits.stats.veterancyRank = SquadVeterancyRank.Veteran;
+            Militia.stats.veterancyRank = SquadVeterancyRank.Elite;
+            Assert.Equal(10f * 1.2f * 0.7f, target.stats.GetHitResult(hit()).damage.damage, 3);
+            bandits.isInvader = true;
+            Assert.Equal(10f * 0.7f, target.stats.GetHitResult(hit()).damage.damage, 3);
+            Militia.stats.veterancyRank = SquadVeterancyRank.Recruit;
+
+            // Arrow resistance keeps a quarter of an arrow's damage; a squad reduction never heals.
+            target.stats.attributes.Add(CharacterAttribute.ArrowResistance);
+            HitData arrow = hit();
+            arrow.isArrow = true;
+            Assert.Equal(2.5f, target.stats.GetHitResult(arrow).damage.damage, 3);
+            Assert.Equal(10f, target.stats.GetHitResult(hit()).damage.damage, 3);
+            Militia.stats.damageReductionModifier = 2f;
+            Assert.Equal(0f, target.stats.GetHitResult(hit()).damage.damage, 3);
         }
     }
 }
