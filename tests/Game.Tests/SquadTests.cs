@@ -17,6 +17,9 @@ public class SquadTests
         Random.InitState(1);
         game.Run("click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame", "frames 60");
         Assert.True(GameManager.instance.gameInProgress, game.output.ToString());
+        // The minimap's map area is still a placeholder in the middle of the screen here (the
+        // minimap is another job's), where a held left button moves the camera: it is left out.
+        Minimap.instance.enabled = false;
         return game;
     }
 
@@ -64,6 +67,10 @@ public class SquadTests
             Assert.True(Militia.status.isSelected);
             game.Run(Mouse(new Vector3(40, 0, 40)), "press Mouse0");
             Assert.Empty(Control.selectedSquads);
+
+            // The lord's status panel selects the lord.
+            game.Run("click GUILordStatusPanel.OnClick");
+            Assert.Equal(new[] { Lord }, Control.selectedSquads);
         }
     }
 
@@ -72,7 +79,7 @@ public class SquadTests
     {
         using (var game = NewGame())
         {
-            Squad bandits = SpawnEnemy(new Vector3(-30, 0, 30));
+            Squad bandits = SpawnEnemy(new Vector3(-15, 0, 25));
             // Shift adds a squad, and a second shift-click takes it out again.
             game.Run(Troop(Militia), "press Mouse0", "down LeftShift", Troop(Lord), "press Mouse0", "up LeftShift");
             Assert.Equal(new[] { Militia, Lord }, Control.selectedSquads);
@@ -82,7 +89,9 @@ public class SquadTests
             // An enemy is selected alone to be looked at, shift or not, and a box leaves it out.
             game.Run("down LeftShift", Troop(bandits), "press Mouse0", "up LeftShift");
             Assert.Equal(new[] { bandits }, Control.selectedSquads);
-            game.Run(Mouse(new Vector3(-10, 0, -10)), "down Mouse0", "frames 1", Mouse(new Vector3(20, 0, 20)), "frames 1", "up Mouse0", "frames 1");
+            game.Run(Mouse(new Vector3(-40, 0, -10)), "down Mouse0", "frames 1", Mouse(new Vector3(20, 0, 40)), "frames 1");
+            Assert.True(bandits.banner.IsInBoxSelect());
+            game.Run("up Mouse0", "frames 1");
             Assert.Equal(new[] { Militia, Lord }.OrderBy(s => s.GetHashCode()), Control.selectedSquads.OrderBy(s => s.GetHashCode()));
 
             // Ctrl+2 makes the selection group 2; pressing 2 later brings it back.
@@ -91,6 +100,12 @@ public class SquadTests
             Assert.Equal(0, bandits.stats.selectionGroup);
             game.Run(Mouse(new Vector3(40, 0, 40)), "press Mouse0", "press Alpha2");
             Assert.Equal(2, Control.selectedSquads.Count);
+            // In the HUD, a click on a squad's element keeps it alone; shift-click drops it.
+            Squad second = Control.selectedSquads[1];
+            game.Run("hover GUISquadMultiSelectElement 1", "press Mouse0");
+            Assert.Equal(new[] { second }, Control.selectedSquads);
+            game.Run("hover", "press Alpha2", "down LeftShift", "hover GUISquadMultiSelectElement 0", "press Mouse0", "up LeftShift", "hover");
+            Assert.Equal(new[] { second }, Control.selectedSquads);
             // A new group 2 takes the number from the squads left out of it.
             game.Run(Troop(Lord), "press Mouse0", "down LeftControl", "press Alpha2", "up LeftControl");
             Assert.Equal(0, Militia.stats.selectionGroup);
@@ -146,7 +161,7 @@ public class SquadTests
             game.Run("click GUISquadCommandPanel.ClickStop");
             Assert.Equal(Vector3.zero, Lord.command.movePosition);
 
-            game.Run(Troop(Militia), "press Mouse0", Mouse(Lord.leader.transform.position), "press Mouse1");
+            game.Run(Troop(Militia), "press Mouse0", Troop(Lord), "press Mouse1");
             Assert.Equal(Lord, Militia.command.followTarget);
         }
     }
