@@ -152,6 +152,25 @@ public class SquadTests
     }
 
     [Fact]
+    public void AttackMoveStopsToFightEnemiesOnTheWay()
+    {
+        using (var game = NewGame())
+        {
+            Squad bandits = SpawnEnemy(new Vector3(5, 0, 30));
+            Vector3 beyond = new Vector3(5, 0, 45);
+            game.Run(Troop(Militia), "press Mouse0", "down LeftControl", Mouse(beyond), "press Mouse1", "up LeftControl");
+            Assert.True(Militia.command.attackMove);
+
+            // Still ordered on, the squad fights the enemies it meets instead of walking past.
+            game.Run("frames 400");
+            Assert.NotEqual(Vector3.zero, Militia.command.movePosition);
+            Assert.NotNull(Militia.leader.charAI.target);
+            Assert.True(Militia.leader.transform.position.z < 40f);
+            Assert.True(bandits.stats.health < bandits.stats.maxHealth);
+        }
+    }
+
+    [Fact]
     public void StopHaltsAndFollowGoesAfterAFriend()
     {
         using (var game = NewGame())
@@ -163,6 +182,10 @@ public class SquadTests
 
             game.Run(Troop(Militia), "press Mouse0", Troop(Lord), "press Mouse1");
             Assert.Equal(Lord, Militia.command.followTarget);
+
+            // Disband asks first; once confirmed the squad is gone.
+            game.Run("click GUISquadCommandPanel.ClickDisband", "click GUIConfirmationBox.ClickConfirm", "frames 2");
+            Assert.DoesNotContain(EntityManager.instance.allSquads, s => s != null && s.squadID == "MILITIA");
         }
     }
 
