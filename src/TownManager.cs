@@ -132,7 +132,6 @@ public class TownManager : MonoBehaviour
 		}
 	}
 
-	// The troops spawn in Squad.Start, so the player is set later by LordLogic.
 	public Squad SpawnLordSquad()
 	{
 		if (lordSquad != null)

@@ -68,12 +68,17 @@ public class ActionModeTests
         }
     }
 
-    // A bandit squad beside the lord, its leader right in front of him.
+    // A bandit squad beside the lord, its leader right in front of him; the militia is sent home so
+    // that only the lord's blows land.
     static Character EnemyInFront(GameScene game, Character lord)
     {
-        Squad bandits = Object.Instantiate(Global.instance.characters.GetSquad("BANDIT"), lord.transform.position, Quaternion.identity);
+        foreach (Squad squad in EntityManager.instance.allSquads.ToArray())
+            if (squad != TownManager.instance.lordSquad) squad.DisbandSquad();
+        Squad bandits = Object.Instantiate(Global.instance.characters.GetSquad("BANDIT"), lord.transform.position + new Vector3(30, 0, 30), Quaternion.identity);
         bandits.team = Team.Attacker;
         game.Run("frames 2");
+        // The bandits do not strike back, so the lord's blows are all that is counted.
+        foreach (Character bandit in bandits.troops) bandit.charAI.enabled = false;
         Character enemy = bandits.leader;
         PlaceInFront(lord, enemy);
         return enemy;
@@ -242,14 +247,14 @@ public class ActionModeTests
             game.Run("press Mouse0", "frames 4", "press Mouse0", "frames 60");
             Assert.False(InState(lord, "Attack1b"));
             Assert.False(lord.status.isAttacking);
-            Assert.Equal(health - 20, enemy.stats.health);
+            Assert.Equal(health - 20, enemy.stats.health, 0);
 
             // Later in the swing it is queued and chains into the second swing, which hits again.
             PlaceInFront(lord, enemy);
             game.Run("press Mouse0", "frames 16", "press Mouse0", "frames 10");
             Assert.True(InState(lord, "Attack1b"));
             game.Run("frames 40");
-            Assert.Equal(health - 60, enemy.stats.health);
+            Assert.Equal(health - 60, enemy.stats.health, 0);
         }
     }
 

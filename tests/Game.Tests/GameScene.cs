@@ -17,6 +17,8 @@ public sealed class GameScene : IDisposable
         this.dataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test").FullName;
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", this.dataPath);
         Engine.Reset();
+        // The same random map and rolls in every test, whatever ran before.
+        UnityEngine.Random.InitState(1);
         Debug.output = line => output.WriteLine(line);
         StartScene.Build();
         input = new PlayerInput(output);
