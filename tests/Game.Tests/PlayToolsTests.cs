@@ -44,7 +44,7 @@ public class PlayToolsTests
     //- Battle tester
 
     [Fact]
-    public void BattleTesterPlacesTwoSidesThatEngageAndClearsThem()
+    public void BattleTesterPlacesTwoSidesThatFightAndClearsThem()
     {
         using (var game = new GameScene())
         {
@@ -64,10 +64,13 @@ public class PlayToolsTests
             Assert.True(bandits.myTransform.position.z > militia.myTransform.position.z);
             Assert.Contains("/ <color=#000000>1</color>", Screen(game));
 
-            // Both sides see the enemy and go for it.
+            // Both sides see the enemy, go for it and fight until one of them loses troops.
             game.Run("press Mouse1", "frames 120");
             Assert.All(militia.troops, c => Assert.Equal(Team.Attacker, c.target.squad.team));
             Assert.All(bandits.troops, c => Assert.Equal(Team.Defender, c.target.squad.team));
+            for (int i = 0; i < 20 && militia.troops.Count == 6 && bandits.troops.Count == 6; i++) game.Run("frames 120");
+            Assert.True(militia.troops.Count < 6 || bandits.troops.Count < 6);
+            Assert.True(militia.stats.health < militia.stats.maxHealth && bandits.stats.health < bandits.stats.maxHealth);
 
             game.Run("click TacticalUI.ClickBattleTesterClear", "frames 2");
             Assert.Empty(EntityManager.instance.allSquads);
