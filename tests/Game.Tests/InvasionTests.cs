@@ -84,25 +84,33 @@ public class InvasionTests
         }
     }
 
+    // The wave's squads, once spawned, brought beside the militia by the keep as their long march would.
+    static List<Character> MarchedInvaders(GameScene game)
+    {
+        StartWave(game);
+        game.Run("frames 200");
+        Vector3 town = Militia.leader.transform.position + new Vector3(15, 0, 0);
+        foreach (Squad s in EntityManager.instance.allSquads.Where(s => s.isInvader).ToList()) Warp(s, town);
+        return Invaders();
+    }
+
     [Fact]
     public void InvadersAtTheTownFightItsSquadsAndBuildings()
     {
         using (var game = new GameScene())
         {
             StartNewGame(game);
-            StartWave(game);
-            game.Run("frames 100");
             BuildingKeep keep = TownManager.instance.keep;
-            Squad invader = EntityManager.instance.allSquads.First(s => s.isInvader);
-            Warp(invader, keep.centerPosition + new Vector3(12, 0, 0));
-            game.Run("frames 300");
-            Assert.Contains(invader.troops, c => c.charAI.target != null && c.charAI.target.team == Team.Defender);
-            Assert.All(invader.troops, c => Assert.Equal(keep, c.charAI.targetBuilding));
+            List<Character> invaders = MarchedInvaders(game);
+            List<Character> militia = Militia.troops.ToList();
+            for (int i = 0; i < 30 && (keep.stats.health == keep.stats.maxHealth || militia.All(c => c && c.stats.health == c.stats.maxHealth)
+                || invaders.All(c => c && c.stats.health == c.stats.maxHealth)); i++) game.Run("frames 30");
 
-            // A blow on the keep, as the attack animation's event deals it, flashes the keep panel.
-            float health = keep.stats.health;
-            invader.troops[0].charAI.HitBuilding();
-            Assert.Equal(health - 10, keep.stats.health);
+            // Their swords hurt the militia, the militia's theirs, and their blows on the keep flash its panel.
+            Assert.Contains(militia, c => !c || c.stats.health < c.stats.maxHealth);
+            Assert.Contains(invaders, c => !c || c.stats.health < c.stats.maxHealth);
+            Assert.True(keep.stats.health < keep.stats.maxHealth);
+            Assert.All(Invaders(), c => Assert.Equal(keep, c.charAI.targetBuilding));
             Assert.True(GUIKeepStatusPanel.instance.flashAnim.gameObject.activeSelf);
         }
     }
@@ -113,9 +121,12 @@ public class InvasionTests
         using (var game = new GameScene())
         {
             StartNewGame(game);
-            StartWave(game);
-            ClearWave(game);
+            foreach (Character c in Militia.troops) c.stats.damage.damage = 1000;
+            MarchedInvaders(game);
+            for (int i = 0; i < 40 && Invasion.attackInProgress; i++) game.Run("frames 30");
+            Assert.False(Invasion.attackInProgress);
             Assert.Equal(2, Invasion.currentWave);
+            Assert.True(GameManager.instance.gameStats.kills >= 18);
             Assert.NotEmpty(TownManager.instance.rewardList);
             Assert.True(GUIMapOptionsPanel.instance.rewardFlash.gameObject.activeSelf);
             Assert.True(Invasion.waveEndMessage.gameObject.activeSelf);
@@ -350,19 +361,9 @@ public class InvasionTests
         {
             StartNewGame(game);
             Assert.True(SaveLoad.SavedGameInProgress());
-            StartWave(game);
-            game.Run("frames 100");
             BuildingKeep keep = TownManager.instance.keep;
-            Squad invader = EntityManager.instance.allSquads.First(s => s.isInvader);
-            Warp(invader, keep.centerPosition + new Vector3(12, 0, 0));
-            game.Run("frames 300");
-
-            // Blow after blow, as the attack animation's event deals them.
-            for (int i = 0; i < 100 && keep; i++)
-            {
-                foreach (Character c in invader.troops) c.charAI.HitBuilding();
-                game.Run("frames 1");
-            }
+            foreach (Character c in MarchedInvaders(game)) c.stats.damage.damage = 200;
+            for (int i = 0; i < 40 && keep; i++) game.Run("frames 30");
             game.Run("frames 2", "screen");
             Assert.True(keep == null);
             Assert.True(GameManager.instance.gameEnded);
