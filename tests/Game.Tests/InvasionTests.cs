@@ -150,10 +150,14 @@ public class InvasionTests
             Assert.Equal(SquadTier.Boss, boss.tier);
             Assert.Equal(Invasion.currentBoss, boss);
             Invasion.invasionForce = new List<Squad> { boss };
-            StartWave(game);
-            game.Run("frames 160");
+            List<Character> militia = Militia.troops.ToList();
+            foreach (Character c in militia) c.stats.damage.damage = 500;
+            MarchedInvaders(game);
             Assert.Equal(MusicTrackType.Boss, MusicSoundManager.instance.currentTrack.trackType);
-            ClearWave(game);
+            for (int i = 0; i < 40 && Invasion.attackInProgress; i++) game.Run("frames 30");
+            Assert.False(Invasion.attackInProgress);
+            // The warlord's sword hurt the militia before he fell.
+            Assert.Contains(militia, c => !c || c.stats.health < c.stats.maxHealth);
             game.Run("screen");
             Assert.Contains("[text] BOSS_DEFEATED_MESSAGE", game.output.ToString());
             Assert.Equal(4, Invasion.currentWave);
