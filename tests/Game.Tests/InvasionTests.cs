@@ -24,8 +24,7 @@ public class InvasionTests
         return EntityManager.instance.allSquads.Where(s => s != null && s.isInvader).SelectMany(s => s.troops).Where(c => c != null).ToList();
     }
 
-    // A killing blow through the game's damage path. Blows are dealt by attack animations, which
-    // the Animator stand-in does not run yet, so the tests strike them.
+    // A killing blow through the game's damage path, for the tests whose point is not the fight.
     static void Kill(Character c, Character by = null)
     {
         c.charAct.GetHit(new HitData { character = by, hitPosition = c.transform.position, hitOrigin = c.transform.position, hitDamage = new HitDamage { damage = 100000 } });
