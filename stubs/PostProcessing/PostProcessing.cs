@@ -24,10 +24,6 @@ namespace UnityEngine.PostProcessing
         public DepthOfFieldModel depthOfField = new DepthOfFieldModel();
     }
 
-    public class PostProcessingBehaviour : MonoBehaviour
-    {
-        public PostProcessingProfile profile;
-    }
 
     public static class GraphicsUtils
     {

@@ -152,13 +152,4 @@ namespace UnityEngine
         }
     }
 
-    public class ParticleSystemRenderer : Renderer
-    {
-        public Mesh mesh { get; set; }
-        public Material trailMaterial { get; set; }
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
-        public float minParticleSize { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
-    }
 }

@@ -123,22 +123,6 @@ namespace UnityEngine
         internal override Bounds LocalBox { get { return new Bounds(center, size); } }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        internal override Bounds LocalBox { get { return new Bounds(center, Vector3.one * radius * 2f); } }
-        // A sphere stays round: the largest scale axis sizes it, as in Unity.
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
-                return new Bounds(transform.TransformPoint(center), Vector3.one * r * 2f);
-            }
-        }
-    }
 
     public class CapsuleCollider : Collider
     {

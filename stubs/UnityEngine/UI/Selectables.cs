@@ -87,25 +87,10 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         bool on;
-        ToggleGroup groupValue;
         public ToggleEvent onValueChanged = new ToggleEvent();
         public Graphic graphic { get; set; }
         public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
 
-        public ToggleGroup group
-        {
-            get { return groupValue; }
-            set
-            {
-                if (groupValue != null) groupValue.UnregisterToggle(this);
-                groupValue = value;
-                if (value != null && IsActive())
-                {
-                    value.RegisterToggle(this);
-                    if (on) value.NotifyToggleOn(this);
-                }
-            }
-        }
         public bool isOn { get { return on; } set { Set(value, true); } }
         public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 
@@ -113,59 +98,15 @@ namespace UnityEngine.UI
         {
             if (on == value) return;
             on = value;
-            if (groupValue != null && IsActive())
-            {
-                if (on || (!groupValue.AnyTogglesOn() && !groupValue.allowSwitchOff))
-                {
-                    on = true;
-                    groupValue.NotifyToggleOn(this, notify);
-                }
-            }
             if (graphic != null) graphic.canvasRenderer.SetAlpha(on ? 1f : 0f);
             if (notify) onValueChanged.Invoke(on);
         }
-
-        protected override void OnEnable() { if (groupValue != null) groupValue.RegisterToggle(this); }
-        protected override void OnDisable() { if (groupValue != null) groupValue.UnregisterToggle(this); }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if ((eventData == null || eventData.button == PointerEventData.InputButton.Left) && IsActive() && IsInteractable()) isOn = !isOn;
         }
         public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        readonly List<Toggle> toggles = new List<Toggle>();
-        public bool allowSwitchOff { get; set; }
-
-        public void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
-        public void UnregisterToggle(Toggle toggle) { toggles.Remove(toggle); }
-        public void NotifyToggleOn(Toggle toggle) { NotifyToggleOn(toggle, true); }
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback)
-        {
-            foreach (Toggle t in toggles.ToArray())
-                if (t != toggle)
-                {
-                    if (sendCallback) t.isOn = false;
-                    else t.SetIsOnWithoutNotify(false);
-                }
-        }
-        public bool AnyTogglesOn() { return toggles.Exists(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return toggles.FindAll(t => t.isOn); }
-        public void SetAllTogglesOff() { SetAllTogglesOff(true); }
-        public void SetAllTogglesOff(bool sendCallback)
-        {
-            bool old = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (Toggle t in toggles.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            allowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable
