@@ -77,9 +77,10 @@ public class SaveLoad : MonoBehaviour
                 SaveDataSettings data = null;
 
                 BinaryFormatter formatter = new BinaryFormatter();
-                FileStream stream = File.Open(GetSettingsSavePath(), FileMode.Open);
-                data = (SaveDataSettings)formatter.Deserialize(stream);
-                stream.Close();
+                using (FileStream stream = File.Open(GetSettingsSavePath(), FileMode.Open))
+                {
+                    data = (SaveDataSettings)formatter.Deserialize(stream);
+                }
 
                 //Set Options data
                 OptionsManager.instance.LoadData(data.optionsData);
@@ -140,9 +141,10 @@ public class SaveLoad : MonoBehaviour
                 SaveDataPlayer data = null;
 
                 BinaryFormatter formatter = new BinaryFormatter();
-                FileStream stream = File.Open(GetPlayerSavePath(), FileMode.Open);
-                data = (SaveDataPlayer)formatter.Deserialize(stream);
-                stream.Close();
+                using (FileStream stream = File.Open(GetPlayerSavePath(), FileMode.Open))
+                {
+                    data = (SaveDataPlayer)formatter.Deserialize(stream);
+                }
 
                 PlayerManager.instance.LoadData(data.playerManagerData);
 
@@ -490,9 +492,10 @@ public class SaveLoad : MonoBehaviour
 				SaveDataGame data = null;
 
 				BinaryFormatter formatter = new BinaryFormatter();
-				FileStream stream = File.Open(GameSaveFilePath(fileName), FileMode.Open);
-				data = (SaveDataGame)formatter.Deserialize(stream);
-				stream.Close();
+				using (FileStream stream = File.Open(GameSaveFilePath(fileName), FileMode.Open))
+				{
+					data = (SaveDataGame)formatter.Deserialize(stream);
+				}
 
 				//finish load
 				instance.LoadGame(data);
@@ -517,9 +520,10 @@ public class SaveLoad : MonoBehaviour
         try
         {
             BinaryFormatter formatter = new BinaryFormatter();
-            FileStream stream = File.Open(filePath, FileMode.Open);
-            data = (SaveDataGame)formatter.Deserialize(stream);
-            stream.Close();
+            using (FileStream stream = File.Open(filePath, FileMode.Open))
+            {
+                data = (SaveDataGame)formatter.Deserialize(stream);
+            }
         }
         catch
         {

@@ -295,7 +295,7 @@ public class Squad : MonoBehaviour
 		//
 		// - Invasion Difficulty ----------------------------------------------------------------------------------
 		//
-		if (team == Team.Defender)
+		if (team == Team.Attacker)
 		{
 			if (InvasionManager.instance.difficulty == DifficultyLevel.Easy)
 			{

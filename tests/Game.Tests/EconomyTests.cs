@@ -230,7 +230,7 @@ public class EconomyTests
             Assert.Equal(squads + 1, EntityManager.instance.allSquads.Count);
             Assert.Contains("DRILL", ResearchManager.instance.completedResearch);
             Assert.Contains(EntityManager.instance.allSquads, s => s.squadID == "MILITIA" && s.team == Team.Defender
-                && Vector3.Distance(s.transform.position, barracks.entrancePosition) < 10);
+                && Vector3.Distance(s.transform.position, barracks.entrancePosition) < 10 && Mathf.Abs(s.transform.position.y) < 0.1f);
         }
     }
 

@@ -194,7 +194,7 @@ public class NewGameTests
     }
 
     [Fact]
-    public void HarderDifficultiesGiveInvadersMoreHealth()
+    public void HarderDifficultiesGiveInvadersMoreHealthAndSquadsStartWhole()
     {
         float[] health = new float[2];
         int i = 0;
@@ -205,8 +205,12 @@ public class NewGameTests
                 game.Run("click MainMenuScreenBase.ClickNewGame", "click GUIDifficultyLevelButton.OnClick " + button);
                 StartNewGame(game);
                 Character bandit = EntityManager.instance.allNeutralCamps[0].SpawnDefender();
+                InvasionManager.instance.StartAttackWave();
                 game.Run("frames 2");
                 health[i++] = bandit.stats.maxHealth;
+                // The militia and the wave's bandits: a squad's bar scales by the same rule as its troops.
+                Assert.Contains(EntityManager.instance.allSquads, s => s.team == Team.Attacker);
+                Assert.All(EntityManager.instance.allSquads, s => Assert.Equal(s.GetMaxHealth(), s.GetCurrentHealth()));
             }
         }
         Assert.Equal(80f, health[0]);

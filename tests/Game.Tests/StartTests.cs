@@ -74,4 +74,24 @@ public class StartTests
             Assert.True(PlayerManager.instance.playerStats.mysteriousCaveDestroyed);
         }
     }
+
+    [Fact]
+    public void DamagedSavesAreWrittenOver()
+    {
+        string dataPath = Directory.CreateTempSubdirectory("game-test").FullName;
+        Directory.CreateDirectory(dataPath + "/Saves");
+        foreach (string file in new[] { "Settings.dat", "Player.dat", "Game.sav" })
+            File.WriteAllText(dataPath + "/Saves/" + file, "damaged");
+        using (var game = new GameScene(dataPath))
+        {
+            game.Run("click MainMenuScreenBase.ClickOptions", "press Escape", "click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame", "frames 60");
+            Assert.Contains("Could not load the settings save data", game.output.ToString());
+        }
+        using (var game = new GameScene(dataPath))
+        {
+            Assert.Contains("Settings Data loaded", game.output.ToString());
+            Assert.Contains("Player Data loaded", game.output.ToString());
+            Assert.NotNull(SaveLoad.GetGameDataFromFile("Game"));
+        }
+    }
 }

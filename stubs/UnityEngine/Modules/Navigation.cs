@@ -1,4 +1,4 @@
-// Stand-in for Unity's navigation (UnityEngine.AI): the whole world is walkable, paths are straight lines and agents walk them at their speed. Written for this project.
+// Stand-in for Unity's navigation (UnityEngine.AI): the ground at height 0 is walkable everywhere, paths are straight lines and agents walk them at their speed. Written for this project.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -53,11 +53,14 @@ namespace UnityEngine.AI
         public static float avoidancePredictionTime { get; set; } = 2f;
         public static int pathfindingIterationsPerFrame { get; set; } = 100;
 
-        // Every point is on the mesh, so the nearest mesh point is the point itself.
+        // The mesh is the flat ground at height 0 that the map's tiles lie on: the nearest mesh point
+        // is straight above or below, and none is found when that is farther than maxDistance.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = true };
-            return true;
+            float distance = Mathf.Abs(sourcePosition.y);
+            bool found = distance <= maxDistance;
+            hit = new NavMeshHit { position = found ? new Vector3(sourcePosition.x, 0f, sourcePosition.z) : sourcePosition, normal = Vector3.up, distance = distance, mask = 1, hit = found };
+            return found;
         }
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, NavMeshQueryFilter filter)
         {
