@@ -138,7 +138,8 @@ public class SquadTests
     {
         using (var game = NewGame())
         {
-            Squad bandits = SpawnEnemy(new Vector3(5, 0, 32));
+            // Out of the lord's reach beside the keep, so the kills are the militia's own.
+            Squad bandits = SpawnEnemy(new Vector3(5, 0, 45));
             game.Run(Troop(Militia), "press Mouse0", Troop(bandits), "press Mouse1");
             Assert.Equal(bandits, Militia.command.attackTarget);
 
