@@ -39,7 +39,12 @@ public class PlayerInput
                 Frames(1);
                 return true;
             case "mouse":
-                Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f);
+                // The move also shows on Unity's "Mouse X" / "Mouse Y" axes in the next frame (the
+                // engine clears them after it), at Unity's default sensitivity of 0.1 per pixel.
+                Vector3 to = new Vector3(Number(w[1]), Number(w[2]), 0f);
+                Input.SetAxis("Mouse X", Input.GetAxis("Mouse X") + (to.x - Input.mousePosition.x) * 0.1f);
+                Input.SetAxis("Mouse Y", Input.GetAxis("Mouse Y") + (to.y - Input.mousePosition.y) * 0.1f);
+                Input.mousePosition = to;
                 return true;
             case "click":
                 return Click(w[1], w.Skip(2).ToArray());

@@ -57,6 +57,21 @@ public class ActionModeTests
     }
 
     [Fact]
+    public void MovingThePointerTurnsTheActionCameraButNotTheTacticalOne()
+    {
+        using (var game = new GameScene())
+        {
+            Transform cam = Camera.main.transform;
+            game.Run("mouse 960 540", "click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame",
+                     "frames 60", "mouse 1060 540", "frames 30");
+            Assert.Equal(0f, cam.eulerAngles.y, 1);
+            // 100 pixels right: 10 units of "Mouse X" at aim speed 1, then half as much each frame.
+            game.Run("click GUILordStatusPanel.OnClick", "press Tab", "frames 2", "mouse 1160 540", "frames 30");
+            Assert.Equal(20f, cam.eulerAngles.y, 1);
+        }
+    }
+
+    [Fact]
     public void MovementKeysMoveTheLord()
     {
         using (var game = new GameScene())
