@@ -47,7 +47,8 @@ public class PlayerInput
                 Input.mousePosition = to;
                 return true;
             case "click":
-                return Click(w[1], w.Skip(2).ToArray());
+                if (w.Length > 1 && w[1].Contains('.')) return Click(w[1], w.Skip(2).ToArray());
+                break;
             case "hover":
                 return Hover(w.Length > 1 ? w[1] : null, w.Length > 2 ? int.Parse(w[2]) : 0);
             case "screen":
@@ -115,7 +116,9 @@ public class PlayerInput
             return false;
         }
         object[] args = m.GetParameters().Select((p, i) => Convert.ChangeType(rest[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-        m.Invoke(handler, args);
+        // As Unity's event system does, an exception in the handler is logged and the game goes on.
+        try { m.Invoke(handler, args); }
+        catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         Frames(1);
         return true;
     }

@@ -55,6 +55,18 @@ public class StartTests
     }
 
     [Fact]
+    public void AClickWhoseHandlerThrowsIsLoggedAndTheGameGoesOn()
+    {
+        using (var game = new GameScene())
+        {
+            // The settings file cannot be written, so going back from the options throws.
+            Directory.CreateDirectory(SaveLoad.GetSettingsSavePath());
+            game.Run("click MainMenuScreenBase.ClickOptions", "click MainMenuUI.ClickBack", "frames 1");
+            Assert.Contains("Exception: System.UnauthorizedAccessException", game.output.ToString());
+        }
+    }
+
+    [Fact]
     public void QuitKeepsSettingsAndPlayerDataAndEndsTheProgram()
     {
         string dataPath;
