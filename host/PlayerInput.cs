@@ -39,10 +39,16 @@ public class PlayerInput
                 Frames(1);
                 return true;
             case "mouse":
-                Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f);
+                // The move also shows on Unity's "Mouse X" / "Mouse Y" axes in the next frame (the
+                // engine clears them after it), at Unity's default sensitivity of 0.1 per pixel.
+                Vector3 to = new Vector3(Number(w[1]), Number(w[2]), 0f);
+                Input.SetAxis("Mouse X", Input.GetAxis("Mouse X") + (to.x - Input.mousePosition.x) * 0.1f);
+                Input.SetAxis("Mouse Y", Input.GetAxis("Mouse Y") + (to.y - Input.mousePosition.y) * 0.1f);
+                Input.mousePosition = to;
                 return true;
             case "click":
-                return Click(w[1], w.Skip(2).ToArray());
+                if (w.Length > 1 && w[1].Contains('.')) return Click(w[1], w.Skip(2).ToArray());
+                break;
             case "hover":
                 return Hover(w.Length > 1 ? w[1] : null, w.Length > 2 ? int.Parse(w[2]) : 0);
             case "screen":
@@ -110,7 +116,9 @@ public class PlayerInput
             return false;
         }
         object[] args = m.GetParameters().Select((p, i) => Convert.ChangeType(rest[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-        m.Invoke(handler, args);
+        // As Unity's event system does, an exception in the handler is logged and the game goes on.
+        try { m.Invoke(handler, args); }
+        catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         Frames(1);
         return true;
     }
