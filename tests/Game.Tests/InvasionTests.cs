@@ -240,6 +240,8 @@ public class InvasionTests
             Assert.Equal(gold + 5000, TownManager.instance.resources.gold);
             Assert.Contains("[messageText] NEUTRAL_CAMP_MYSTERIOUSCAVE_REWARD", game.output.ToString());
             Assert.Contains(EntityManager.instance.allSquads, s => s.squadID == "SMELLY_KNIGHT" && s.team == Team.Defender);
+            // He is a hero: the hero status panel shows him.
+            Assert.Equal(1, GUIHeroStatusPanel.instance.elementHolder.childCount);
             Assert.True(PlayerManager.instance.playerStats.mysteriousCaveDestroyed);
             Assert.Contains("DESTROY_MYSTERIOUSCAVE", SteamManager.unlockedAchievements);
         }
