@@ -45,6 +45,7 @@ public class ActionModeTests
             Assert.True(Vector3.Distance(Camera.main.transform.position, lord.transform.position) < 15f);
             game.Run("screen");
             Assert.Contains("[healthText] 500 / 500", game.output.ToString());
+            Assert.Contains("(LeftAlt)</color></b> INPUT_FUNCTION_NAME_BLOCK", game.output.ToString());
 
             game.Run("press Tab", "frames 2");
             Assert.Equal(ControlMode.TacticalMode, ControlManager.instance.controlMode);
