@@ -176,7 +176,11 @@ public class PlayToolsTests
             Assert.True(intro.pages[0].gameObject.activeSelf);
             Assert.False(intro.pages[1].gameObject.activeSelf);
 
+            // The list marks the open section.
+            GUIManualListElement[] list = Object.FindObjectsOfType<GUIManualListElement>();
+            Assert.Equal(new[] { true, false }, list.Select(e => e.activeIndicator.activeSelf));
             game.Run("click GUIManualListElement.OnClick 1");
+            Assert.Equal(new[] { false, true }, list.Select(e => e.activeIndicator.activeSelf));
             screen = Screen(game);
             Assert.Contains("[sectionTitle] MANUAL_SECTION_NAME_UNITCONTROL", screen);
             Assert.Contains("[pageNumberText] <b>1 / 2</b>", screen);
