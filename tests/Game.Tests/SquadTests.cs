@@ -121,6 +121,7 @@ public class SquadTests
             game.Run(Mouse(new Vector3(-10, 0, -10)), "down Mouse0", "frames 1", Mouse(new Vector3(20, 0, 20)), "frames 1", "up Mouse0", "frames 1");
             Vector3 target = new Vector3(20, 0, 5);
             game.Run(Mouse(target), "press Mouse1");
+            Assert.True(Control.commandMarker.gameObject.activeSelf && Vector3.Distance(Control.commandMarker.transform.position, target) < 1f);
             Vector3 lordGoal = Lord.command.movePosition, militiaGoal = Militia.command.movePosition;
             // Side by side across the way, formationSpacing apart, around the clicked point.
             Assert.Equal(Control.formationSpacing, Vector3.Distance(lordGoal, militiaGoal), 1);
