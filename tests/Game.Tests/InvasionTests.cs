@@ -63,6 +63,9 @@ public class InvasionTests
             Assert.Contains("[text] WAVE 1", game.output.ToString());
             Assert.True(Invasion.attackInProgress);
             Assert.False(GUIMapOptionsPanel.instance.starWaveButton.activeSelf);
+            // The minimap marks the keep and the invaders' entrance.
+            Assert.Contains(Minimap.instance.markers, m => m.targetObject == TownManager.instance.keep.gameObject);
+            Assert.Equal(1, Minimap.instance.invasionShipMarkerHolder.childCount);
 
             // One squad a second: the wave's three bandit squads.
             game.Run("frames 240");

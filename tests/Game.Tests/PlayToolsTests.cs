@@ -279,6 +279,7 @@ public class PlayToolsTests
             Squad militia = Place(game, 0, 960, 500);
             game.Run("press Mouse1", "frames 1");
             Assert.Equal(64, Minimap.instance.mapTexture.width);
+            Assert.Equal(1f, Minimap.instance.mapTexture.GetPixel(0, 0).a);
             Assert.Contains(Minimap.instance.markers, m => m.targetObject == militia.gameObject);
 
             // The map is 256 pixels for 64 tiles at (20, 20): pixel (30, 30) is tile (2, 2).
