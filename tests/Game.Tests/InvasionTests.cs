@@ -199,9 +199,11 @@ public class InvasionTests
             Assert.Equal(camp.stats.defenderCount, camp.defenders.Count);
             Assert.All(camp.defenders, d => Assert.Equal(Team.Attacker, d.team));
 
+            WorldMapTile tile = camp.occupyingTiles[0];
             foreach (Character d in camp.defenders.ToList()) Kill(d, Militia.troops[0]);
             game.Run("frames 2", "screen");
             Assert.True(camp == null);
+            Assert.True(tile.rubbleModel != null);
             Assert.DoesNotContain(camp, EntityManager.instance.allNeutralCamps);
             Assert.Equal(before + reward, TownManager.instance.resources.GetResourceAmount(type));
             Assert.Contains("[messageText] NEUTRAL_CAMP_DESTROY_MESSAGE", game.output.ToString());
@@ -370,10 +372,12 @@ public class InvasionTests
             StartNewGame(game);
             Assert.True(SaveLoad.SavedGameInProgress());
             BuildingKeep keep = TownManager.instance.keep;
+            WorldMapTile tile = keep.occupyingTiles[0];
             foreach (Character c in MarchedInvaders(game)) c.stats.damage.damage = 200;
             for (int i = 0; i < 40 && keep; i++) game.Run("frames 30");
             game.Run("frames 2", "screen");
             Assert.True(keep == null);
+            Assert.True(tile.rubbleModel != null);
             Assert.True(GameManager.instance.gameEnded);
             Assert.True(GUIDebriefScreen.isActive);
             Assert.True(GUIDebriefScreen.instance.isDefeat);
