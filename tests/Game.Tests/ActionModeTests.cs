@@ -174,22 +174,22 @@ public class ActionModeTests
     }
 
     [Fact]
-    public void TheLordInteractsWithWhatTheCrosshairIsOn()
+    public void TheLordInteractsWithTheWellTheCrosshairIsOn()
     {
         using (var game = new GameScene())
         {
-            Character lord = EnterActionMode(game);
-            GameObject well = new GameObject("Well");
-            well.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
-            well.transform.position = lord.transform.position + CameraControl.GetCameraFacingDirection() * 2.5f;
-            InteractObject obj = well.AddComponent<InteractObject>();
-            obj.objectName = "OBJECT_WELL";
-            obj.interactText = "INTERACT_DRINK";
-            obj.interactTime = 1;
+            // A well built in the town, and the lord three steps before it, facing it.
+            game.Run("click MainMenuScreenBase.ClickNewGame", "click MainMenuScreenNewGame.ClickStartGame", "frames 60");
+            Building well = ConstructionTests.Place(game, BuildingType.Well, ConstructionTests.OpenTile());
+            game.Run("press Mouse1", "click GUILordStatusPanel.OnClick", "press Tab", "frames 2");
+            Character lord = TownManager.instance.lordSquad.leader;
+            lord.transform.position = well.transform.position - CameraControl.GetCameraFacingDirection() * 3f;
+            InteractObject obj = well.GetComponent<InteractObject>();
 
-            game.Run("frames 2", "screen");
+            // Once the camera has caught up with him, the crosshair is on the well.
+            game.Run("frames 30", "screen");
             Assert.Equal(obj, ControlManager.instance.hoverInteractObject);
-            Assert.Contains("[nameText] OBJECT_WELL", game.output.ToString());
+            Assert.Contains("[nameText] BUILDING_NAME_WELL", game.output.ToString());
             Assert.Contains("[interactText] INTERACT_DRINK", game.output.ToString());
 
             // A timed interaction runs its time, then ends.
@@ -200,7 +200,7 @@ public class ActionModeTests
             Assert.Null(lord.charAct.currentInteraction);
 
             // Out of reach, nothing is offered.
-            well.transform.position += CameraControl.GetCameraFacingDirection() * 10f;
+            lord.transform.position -= CameraControl.GetCameraFacingDirection() * 10f;
             game.Run("frames 2");
             Assert.Null(ControlManager.instance.hoverInteractObject);
         }
