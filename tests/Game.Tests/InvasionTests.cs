@@ -63,6 +63,9 @@ public class InvasionTests
             Assert.Contains("[text] WAVE 1", game.output.ToString());
             Assert.True(Invasion.attackInProgress);
             Assert.False(GUIMapOptionsPanel.instance.starWaveButton.activeSelf);
+            // The minimap marks the keep and the invaders' entrance.
+            Assert.Contains(Minimap.instance.markers, m => m.targetObject == TownManager.instance.keep.gameObject);
+            Assert.Equal(1, Minimap.instance.invasionShipMarkerHolder.childCount);
 
             // One squad a second: the wave's three bandit squads.
             game.Run("frames 240");
@@ -196,9 +199,11 @@ public class InvasionTests
             Assert.Equal(camp.stats.defenderCount, camp.defenders.Count);
             Assert.All(camp.defenders, d => Assert.Equal(Team.Attacker, d.team));
 
+            WorldMapTile tile = camp.occupyingTiles[0];
             foreach (Character d in camp.defenders.ToList()) Kill(d, Militia.troops[0]);
             game.Run("frames 2", "screen");
             Assert.True(camp == null);
+            Assert.True(tile.rubbleModel != null);
             Assert.DoesNotContain(camp, EntityManager.instance.allNeutralCamps);
             Assert.Equal(before + reward, TownManager.instance.resources.GetResourceAmount(type));
             Assert.Contains("[messageText] NEUTRAL_CAMP_DESTROY_MESSAGE", game.output.ToString());
@@ -240,6 +245,8 @@ public class InvasionTests
             Assert.Equal(gold + 5000, TownManager.instance.resources.gold);
             Assert.Contains("[messageText] NEUTRAL_CAMP_MYSTERIOUSCAVE_REWARD", game.output.ToString());
             Assert.Contains(EntityManager.instance.allSquads, s => s.squadID == "SMELLY_KNIGHT" && s.team == Team.Defender);
+            // He is a hero: the hero status panel shows him.
+            Assert.Equal(1, GUIHeroStatusPanel.instance.elementHolder.childCount);
             Assert.True(PlayerManager.instance.playerStats.mysteriousCaveDestroyed);
             Assert.Contains("DESTROY_MYSTERIOUSCAVE", SteamManager.unlockedAchievements);
         }
@@ -365,10 +372,12 @@ public class InvasionTests
             StartNewGame(game);
             Assert.True(SaveLoad.SavedGameInProgress());
             BuildingKeep keep = TownManager.instance.keep;
+            WorldMapTile tile = keep.occupyingTiles[0];
             foreach (Character c in MarchedInvaders(game)) c.stats.damage.damage = 200;
             for (int i = 0; i < 40 && keep; i++) game.Run("frames 30");
             game.Run("frames 2", "screen");
             Assert.True(keep == null);
+            Assert.True(tile.rubbleModel != null);
             Assert.True(GameManager.instance.gameEnded);
             Assert.True(GUIDebriefScreen.isActive);
             Assert.True(GUIDebriefScreen.instance.isDefeat);

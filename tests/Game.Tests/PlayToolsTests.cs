@@ -176,7 +176,11 @@ public class PlayToolsTests
             Assert.True(intro.pages[0].gameObject.activeSelf);
             Assert.False(intro.pages[1].gameObject.activeSelf);
 
+            // The list marks the open section.
+            GUIManualListElement[] list = Object.FindObjectsOfType<GUIManualListElement>();
+            Assert.Equal(new[] { true, false }, list.Select(e => e.activeIndicator.activeSelf));
             game.Run("click GUIManualListElement.OnClick 1");
+            Assert.Equal(new[] { false, true }, list.Select(e => e.activeIndicator.activeSelf));
             screen = Screen(game);
             Assert.Contains("[sectionTitle] MANUAL_SECTION_NAME_UNITCONTROL", screen);
             Assert.Contains("[pageNumberText] <b>1 / 2</b>", screen);
@@ -275,6 +279,7 @@ public class PlayToolsTests
             Squad militia = Place(game, 0, 960, 500);
             game.Run("press Mouse1", "frames 1");
             Assert.Equal(64, Minimap.instance.mapTexture.width);
+            Assert.Equal(1f, Minimap.instance.mapTexture.GetPixel(0, 0).a);
             Assert.Contains(Minimap.instance.markers, m => m.targetObject == militia.gameObject);
 
             // The map is 256 pixels for 64 tiles at (20, 20): pixel (30, 30) is tile (2, 2).
