@@ -317,8 +317,9 @@ public class EconomyTests
             TimeManager.instance.targetTimeScale = 20;
             game.Run("frames 300");
             Assert.All(placed, b => Assert.True(b.workerData.worker != null, b.typeReference.ToString()));
-            // Mined, fished and tanned goods come in; the pig farmer, brewer and tanner use their inputs.
+            // Mined, fished, tanned and forged goods come in; the pig farmer, brewer and tanner use their inputs.
             Assert.True(Resources.stone > before.stone && Resources.food > before.food && Resources.lightArmor > before.lightArmor);
+            Assert.True(Resources.weapons > before.weapons && Resources.heavyArmor > before.heavyArmor);
             Assert.True(Resources.grain < before.grain && Resources.hops < before.hops && Resources.skins < before.skins);
         }
     }
