@@ -57,8 +57,9 @@ public class SquadTests
     {
         using (var game = NewGame())
         {
-            game.Run(Troop(Militia), "press Mouse0");
+            game.Run(Troop(Militia), "press Mouse0", "screen");
             Assert.Equal(new[] { Militia }, Control.selectedSquads);
+            Assert.Contains("[squadName] SQUAD_NAME_MILITIA", game.output.ToString());
 
             // A box around the keep takes both squads; a click on empty ground lets them go.
             game.Run(Mouse(new Vector3(-10, 0, -10)), "down Mouse0", "frames 1", Mouse(new Vector3(20, 0, 20)), "frames 1", "up Mouse0", "frames 1");
