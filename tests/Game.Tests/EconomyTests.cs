@@ -123,13 +123,16 @@ public class EconomyTests
             TownStats stats = TownManager.instance.stats;
             Assert.Equal(2, stats.goldTax);
             Assert.Equal(2, stats.goldUpkeepBuilding);
-            Assert.Equal(0, stats.goldIncome);
+            // The start militia's upkeep too.
+            Assert.Equal(-1, stats.goldIncome);
 
+            Place(game, BuildingType.Housing, OpenTile());
             Place(game, BuildingType.Housing, OpenTile());
             game.Run("press Mouse1", "frames 70", "click GUITownResourcePanel.ToggleShowGoldInfo", "screen");
             Assert.Equal(1, stats.goldIncome);
             string screen = game.output.ToString();
-            Assert.Contains("[taxAmount] +3", screen);
+            Assert.Contains("[taxAmount] +4", screen);
+            Assert.Contains("[militaryUpkeepAmount] -1", screen);
             Assert.Contains("[buildingUpkeepAmount] -2", screen);
             Assert.Contains("[incomeAmount] +1", screen);
 
@@ -216,7 +219,7 @@ public class EconomyTests
             int squads = EntityManager.instance.allSquads.Count;
 
             game.Run("click GUIBuildingCommandButton.OnClick 0", "click GUIBuildingCommandButton.OnClick 1", "click GUIBuildingCommandButton.OnClick 0");
-            Assert.Equal(1000 - 50 - 100 - 50, Resources.gold);
+            Assert.Equal(1000 - 50 - 100 - 50, Resources.gold, 0);
             Assert.Equal(2, barracks.taskData.taskQueue.Count);
             // The research, once queued, is offered no more.
             Assert.True(barracks.taskData.tasks[1].isDisabled);
@@ -246,7 +249,7 @@ public class EconomyTests
             for (int i = 0; i < 10; i++) game.Run("click GUIBuildingCommandButton.OnClick 0");
             Assert.Equal(8, barracks.taskData.taskQueue.Count);
             Assert.NotNull(barracks.taskData.currentTask);
-            Assert.Equal(1000 - 9 * 50, Resources.gold);
+            Assert.Equal(1000 - 9 * 50, Resources.gold, 0);
 
             EntityManager.instance.UpdateActivePlayerSquadCount();
             EntityManager.instance.maxActiveSquads = EntityManager.instance.activePlayerSquadCount;

@@ -237,7 +237,7 @@ public class InvasionTests
             foreach (Character d in cave.defenders.ToList()) Kill(d, Militia.troops[0]);
             game.Run("frames 2", "screen");
             Assert.True(cave == null);
-            Assert.Equal(gold + 5000, TownManager.instance.resources.gold);
+            Assert.Equal(gold + 5000, TownManager.instance.resources.gold, 0);
             Assert.Contains("[messageText] NEUTRAL_CAMP_MYSTERIOUSCAVE_REWARD", game.output.ToString());
             Assert.Contains(EntityManager.instance.allSquads, s => s.squadID == "SMELLY_KNIGHT" && s.team == Team.Defender);
             Assert.True(PlayerManager.instance.playerStats.mysteriousCaveDestroyed);

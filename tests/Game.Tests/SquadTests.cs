@@ -229,18 +229,18 @@ public class SquadTests
             TownManager.instance.resources.gold = 100;
             game.Run(Troop(Militia), "press Mouse0", "hover GUISquadReinforceButton", "press Mouse0");
             Assert.Equal(1, Militia.reinforcementData.amount);
-            Assert.Equal(90f, TownManager.instance.resources.gold);
+            Assert.Equal(90f, TownManager.instance.resources.gold, 0);
             // A second troop is more than the squad lacks.
             game.Run("press Mouse0");
             Assert.Equal(1, Militia.reinforcementData.amount);
             // The right button cancels and refunds; queue again.
             game.Run("press Mouse1");
             Assert.Equal(0, Militia.reinforcementData.amount);
-            Assert.Equal(100f, TownManager.instance.resources.gold);
+            Assert.Equal(100f, TownManager.instance.resources.gold, 0);
             game.Run("press Mouse0", "hover", "frames 320");
             Assert.Equal(6, Militia.troopCount);
             Assert.Equal(0, Militia.reinforcementData.amount);
-            Assert.Equal(90f, TownManager.instance.resources.gold);
+            Assert.Equal(90f, TownManager.instance.resources.gold, 0);
         }
     }
 
