@@ -97,14 +97,7 @@ public class OptionsTests
     {
         using (var game = new GameScene())
         {
-            // A menu track to hear the music volume on (no clips ship with the scene).
-            Engine.creatingAssets = true;
-            var prefab = new GameObject("MenuTrack");
-            prefab.AddComponent<AudioSource>().clip = AudioClip.Create("menu", 44100 * 600, 1, 44100, false);
-            prefab.AddComponent<MusicTrack>().trackType = MusicTrackType.MainMenu;
-            Engine.creatingAssets = false;
-            MusicSoundManager.instance.trackList.Add(prefab.GetComponent<MusicTrack>());
-
+            // The menu's own track plays at the music volume.
             game.Run("click MainMenuScreenBase.ClickOptions");
             var effects = Widget<GUISoundVolumeSlider>(s => s.volumeType == SoundVolumeType.Effects);
             effects.slider.value = 0.5f;
