@@ -108,7 +108,7 @@ public class NewGameTests
             foreach (Squad squad in new[] { lord, militia })
             {
                 Assert.True(squad.troops.Count > 0);
-                Assert.True(Vector3.Distance(squad.troops[0].transform.position, keep.centerPosition) < 15f);
+                Assert.True(Vector3.Distance(squad.troops[0].transform.position, keep.entrancePosition) < 15f);
             }
             Assert.Equal(DifficultyLevel.Hard, InvasionManager.instance.difficulty);
             Assert.Contains("[stageText] START_STAGE_MESSAGE", game.output.ToString());

@@ -157,8 +157,8 @@ public class SquadTests
     {
         using (var game = NewGame())
         {
-            Squad bandits = SpawnEnemy(new Vector3(5, 0, 30));
-            Vector3 beyond = new Vector3(5, 0, 45);
+            Squad bandits = SpawnEnemy(new Vector3(15, 0, 35));
+            Vector3 beyond = new Vector3(15, 0, 50);
             game.Run(Troop(Militia), "press Mouse0", "down LeftControl", Mouse(beyond), "press Mouse1", "up LeftControl");
             Assert.True(Militia.command.attackMove);
 
@@ -166,7 +166,7 @@ public class SquadTests
             game.Run("frames 400");
             Assert.NotEqual(Vector3.zero, Militia.command.movePosition);
             Assert.NotNull(Militia.leader.charAI.target);
-            Assert.True(Militia.leader.transform.position.z < 40f);
+            Assert.True(Militia.leader.transform.position.z < 45f);
             Assert.True(bandits.stats.health < bandits.stats.maxHealth);
         }
     }
