@@ -53,6 +53,8 @@ public class ActionModeTests
             Assert.True(lord.charAI.enabled);
             Assert.True(cam.orbitCamTactical.enabled);
             Assert.False(cam.orbitCamAction.enabled);
+            // Back at the distance a new game starts with.
+            Assert.Equal(100f, cam.orbitCamTactical.distance);
         }
     }
 
