@@ -132,6 +132,9 @@ public class NewGameTests
         {
             dataPath = game.dataPath;
             game.Run("click MainMenuScreenBase.ClickNewGame");
+            // The slider's lowest squad limit outlasts Continue.
+            Object.FindObjectOfType<GUIMaxSquadsPanel>().slider.value = 0;
+            game.Run("click GUIMaxSquadsPanel.OnValueChanged");
             StartNewGame(game);
             TownManager.instance.resources.wood = wood = 77;
             InvasionManager.instance.currentWave = wave = 4;
@@ -149,6 +152,7 @@ public class NewGameTests
             Assert.NotNull(TownManager.instance.keep);
             Assert.Equal(wood, TownManager.instance.resources.wood);
             Assert.Equal(wave, InvasionManager.instance.currentWave);
+            Assert.Equal(10, EntityManager.instance.maxActiveSquads);
             Assert.Contains(EntityManager.instance.allSquads, s => s.squadID == "MILITIA" && s.troops.Count > 0);
             Assert.NotNull(TownManager.instance.lordSquad);
         }
