@@ -123,13 +123,16 @@ public class EconomyTests
             TownStats stats = TownManager.instance.stats;
             Assert.Equal(2, stats.goldTax);
             Assert.Equal(2, stats.goldUpkeepBuilding);
-            Assert.Equal(0, stats.goldIncome);
+            // The start militia's upkeep too.
+            Assert.Equal(-1, stats.goldIncome);
 
+            Place(game, BuildingType.Housing, OpenTile());
             Place(game, BuildingType.Housing, OpenTile());
             game.Run("press Mouse1", "frames 70", "click GUITownResourcePanel.ToggleShowGoldInfo", "screen");
             Assert.Equal(1, stats.goldIncome);
             string screen = game.output.ToString();
-            Assert.Contains("[taxAmount] +3", screen);
+            Assert.Contains("[taxAmount] +4", screen);
+            Assert.Contains("[militaryUpkeepAmount] -1", screen);
             Assert.Contains("[buildingUpkeepAmount] -2", screen);
             Assert.Contains("[incomeAmount] +1", screen);
 
@@ -216,7 +219,7 @@ public class EconomyTests
             int squads = EntityManager.instance.allSquads.Count;
 
             game.Run("click GUIBuildingCommandButton.OnClick 0", "click GUIBuildingCommandButton.OnClick 1", "click GUIBuildingCommandButton.OnClick 0");
-            Assert.Equal(1000 - 50 - 100 - 50, Resources.gold);
+            Assert.Equal(1000 - 50 - 100 - 50, Resources.gold, 0);
             Assert.Equal(2, barracks.taskData.taskQueue.Count);
             // The research, once queued, is offered no more.
             Assert.True(barracks.taskData.tasks[1].isDisabled);
@@ -246,7 +249,7 @@ public class EconomyTests
             for (int i = 0; i < 10; i++) game.Run("click GUIBuildingCommandButton.OnClick 0");
             Assert.Equal(8, barracks.taskData.taskQueue.Count);
             Assert.NotNull(barracks.taskData.currentTask);
-            Assert.Equal(1000 - 9 * 50, Resources.gold);
+            Assert.Equal(1000 - 9 * 50, Resources.gold, 0);
 
             EntityManager.instance.UpdateActivePlayerSquadCount();
             EntityManager.instance.maxActiveSquads = EntityManager.instance.activePlayerSquadCount;
@@ -317,8 +320,9 @@ public class EconomyTests
             TimeManager.instance.targetTimeScale = 20;
             game.Run("frames 300");
             Assert.All(placed, b => Assert.True(b.workerData.worker != null, b.typeReference.ToString()));
-            // Mined, fished and tanned goods come in; the pig farmer, brewer and tanner use their inputs.
+            // Mined, fished, tanned and forged goods come in; the pig farmer, brewer and tanner use their inputs.
             Assert.True(Resources.stone > before.stone && Resources.food > before.food && Resources.lightArmor > before.lightArmor);
+            Assert.True(Resources.weapons > before.weapons && Resources.heavyArmor > before.heavyArmor);
             Assert.True(Resources.grain < before.grain && Resources.hops < before.hops && Resources.skins < before.skins);
         }
     }

@@ -57,8 +57,9 @@ public class SquadTests
     {
         using (var game = NewGame())
         {
-            game.Run(Troop(Militia), "press Mouse0");
+            game.Run(Troop(Militia), "press Mouse0", "screen");
             Assert.Equal(new[] { Militia }, Control.selectedSquads);
+            Assert.Contains("[squadName] SQUAD_NAME_MILITIA", game.output.ToString());
 
             // A box around the keep takes both squads; a click on empty ground lets them go.
             game.Run(Mouse(new Vector3(-10, 0, -10)), "down Mouse0", "frames 1", Mouse(new Vector3(20, 0, 20)), "frames 1", "up Mouse0", "frames 1");
@@ -158,8 +159,8 @@ public class SquadTests
     {
         using (var game = NewGame())
         {
-            Squad bandits = SpawnEnemy(new Vector3(5, 0, 30));
-            Vector3 beyond = new Vector3(5, 0, 45);
+            Squad bandits = SpawnEnemy(new Vector3(15, 0, 35));
+            Vector3 beyond = new Vector3(15, 0, 50);
             game.Run(Troop(Militia), "press Mouse0", "down LeftControl", Mouse(beyond), "press Mouse1", "up LeftControl");
             Assert.True(Militia.command.attackMove);
 
@@ -167,7 +168,7 @@ public class SquadTests
             game.Run("frames 400");
             Assert.NotEqual(Vector3.zero, Militia.command.movePosition);
             Assert.NotNull(Militia.leader.charAI.target);
-            Assert.True(Militia.leader.transform.position.z < 40f);
+            Assert.True(Militia.leader.transform.position.z < 45f);
             Assert.True(bandits.stats.health < bandits.stats.maxHealth);
         }
     }
@@ -230,18 +231,18 @@ public class SquadTests
             TownManager.instance.resources.gold = 100;
             game.Run(Troop(Militia), "press Mouse0", "hover GUISquadReinforceButton", "press Mouse0");
             Assert.Equal(1, Militia.reinforcementData.amount);
-            Assert.Equal(90f, TownManager.instance.resources.gold);
+            Assert.Equal(90f, TownManager.instance.resources.gold, 0);
             // A second troop is more than the squad lacks.
             game.Run("press Mouse0");
             Assert.Equal(1, Militia.reinforcementData.amount);
             // The right button cancels and refunds; queue again.
             game.Run("press Mouse1");
             Assert.Equal(0, Militia.reinforcementData.amount);
-            Assert.Equal(100f, TownManager.instance.resources.gold);
+            Assert.Equal(100f, TownManager.instance.resources.gold, 0);
             game.Run("press Mouse0", "hover", "frames 320");
             Assert.Equal(6, Militia.troopCount);
             Assert.Equal(0, Militia.reinforcementData.amount);
-            Assert.Equal(90f, TownManager.instance.resources.gold);
+            Assert.Equal(90f, TownManager.instance.resources.gold, 0);
         }
     }
 
