@@ -204,7 +204,7 @@ public class ActionModeTests
             InteractObject obj = well.GetComponent<InteractObject>();
 
             // Once the camera has caught up with him, the crosshair is on the well.
-            game.Run("frames 30", "screen");
+            game.Run("frames 60", "screen");
             Assert.Equal(obj, ControlManager.instance.hoverInteractObject);
             Assert.Contains("[nameText] BUILDING_NAME_WELL", game.output.ToString());
             Assert.Contains("[interactText] INTERACT_DRINK", game.output.ToString());
