@@ -82,6 +82,7 @@ public class AmbienceSoundManager : MonoBehaviour {
     private void Update() {
         AmbienceTilesLogic();
         WindLogic();
+        ForestLogic();
         WaterLogic();
         FertileLogic();
         BeachLogic();
