@@ -569,7 +569,7 @@ public class Building : MonoBehaviour
         // building claims the tiles.
         foreach(WorldMapTile t in occupyingTiles) //Clear out the buildings
         {
-            if(t.building != null)
+            if(t.building != null && t.building.status.isDestroyed == false)
             {
                 t.building.SalvageCost(true, true);
                 t.building.DestroyBuilding();
