@@ -10,8 +10,8 @@ public class CharacterMeshCombiner : MonoBehaviour
     {
         //  reset the position of the origin object to 0,0,0
         Vector3 origPos = outputObject.transform.position;
-        // The output object is moved to the origin during the merge and origOos is never written
-        // back, so it stays at zero afterwards.
+        // The output object is moved to the origin during the merge and origPos is written
+        // back once the merged renderer is built.
         outputObject.transform.position = Vector3.zero;
         //  material of the skinned mesh
         Material meshMaterial = null;
@@ -130,6 +130,9 @@ public class CharacterMeshCombiner : MonoBehaviour
         refSkinnedMeshRenderer.sharedMesh.bindposes = bindPoseList.ToArray();
         //  recalculate meshes bounds
         refSkinnedMeshRenderer.sharedMesh.RecalculateBounds();
+
+        //  put the output object back where it was
+        outputObject.transform.position = origPos;
 
         return refSkinnedMeshRenderer;
     }
