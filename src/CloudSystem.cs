@@ -57,8 +57,8 @@ public class CloudSystem : MonoBehaviour
 		float height = UnityEngine.Random.Range(cloudHeight.x, cloudHeight.y);
 		Vector3 position = new Vector3(x, height, z);
 		CloudModel cloudInstance = UnityEngine.Object.Instantiate(cloudModel, position, base.transform.rotation);
-		// The instance is never added to clouds, so CheckClouds and ClearClouds only act on what
-		// is already in that list.
+		// The instance is added to clouds so CheckClouds and ClearClouds can act on it.
+		clouds.Add(cloudInstance);
 		cloudInstance.transform.parent = base.transform;
 	}
 
@@ -89,7 +89,7 @@ public class CloudSystem : MonoBehaviour
 		// Pruning first drops entries destroyed elsewhere. Destroy is deferred to the end of the
 		// frame, so the second prune may still see this pass's removed clouds as non-null.
 		CleanCloudsList();
-		foreach (CloudModel cloud in clouds)
+		foreach (CloudModel cloud in clouds.ToArray())
 		{
 			if (cloud == null)
 			{
