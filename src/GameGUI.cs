@@ -102,8 +102,9 @@ public class GameGUI : MonoBehaviour
             DontDestroyOnLoad(gameObject);
         }
         else if (instance != this) {
-            // The duplicate is destroyed, but the rest of Awake still runs on it this frame.
+            // The duplicate is destroyed and skips the rest of Awake.
             Destroy(gameObject);
+            return;
         }
 
 		canvas = gameObject.GetComponent<Canvas>();
