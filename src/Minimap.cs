@@ -160,6 +160,16 @@ public class Minimap : MonoBehaviour
             return;
         }
 
+        if (mapSprite != null)
+        {
+            Destroy(mapSprite);
+        }
+
+        if (mapTexture != null)
+        {
+            Destroy(mapTexture);
+        }
+
         mapTexture = new Texture2D(mapNav.mapHorizontalSize, mapNav.mapVerticalSize);
 
         for(int i = 0; i < mapNav.mapHorizontalSize; i++)
@@ -213,6 +223,16 @@ public class Minimap : MonoBehaviour
         if (entityImage == null)
         {
             return;
+        }
+
+        if (entitySprite != null)
+        {
+            Destroy(entitySprite);
+        }
+
+        if (entityTexture != null)
+        {
+            Destroy(entityTexture);
         }
 
         // Linear colour space, no mipmaps, so the flat colours come through unchanged.
@@ -313,6 +333,16 @@ public class Minimap : MonoBehaviour
         if(resourceImage == null)
         {
             return;
+        }
+
+        if (resourceSprite != null)
+        {
+            Destroy(resourceSprite);
+        }
+
+        if (resourceTexture != null)
+        {
+            Destroy(resourceTexture);
         }
 
         resourceTexture = new Texture2D(mapNav.mapHorizontalSize, mapNav.mapVerticalSize, TextureFormat.ARGB32, false, true);
@@ -436,13 +466,14 @@ public class Minimap : MonoBehaviour
         // Integer division; an odd width drops the half tile, moving the assumed origin by half a
         // tile.
         float halfSize = WorldMapManager.instance.mapNav.mapHorizontalSize / 2;
+        float halfSizeZ = WorldMapManager.instance.mapNav.mapVerticalSize / 2;
 
         // World units per minimap unit. Example: 200 tiles over 100 units at node size 10 gives
         // 20, so 400 world units from the origin is 20 map units.
         float tileMapRatio = mapTexture.width / mapRect.sizeDelta.x * tileSize;
         // The world map is taken as centred on the manager's transform, so its corner lies half
         // the map size back on both x and z.
-        Vector3 mapOrigin = WorldMapManager.instance.transform.position - new Vector3(tileSize * halfSize, 0, tileSize * halfSize);
+        Vector3 mapOrigin = WorldMapManager.instance.transform.position - new Vector3(tileSize * halfSize, 0, tileSize * halfSizeZ);
         Vector3 difPos = worldPos - mapOrigin;
         minimapPos = new Vector2(difPos.x, difPos.z) / tileMapRatio;
         return minimapPos;
