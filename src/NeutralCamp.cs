@@ -284,6 +284,7 @@ public class NeutralCamp : MonoBehaviour {
 	public void RazeEffect(){
 		if(occupyingTiles.Count <= 0 || Global.instance.effects.destroyBuildingEffect == null)return;
 		foreach(WorldMapTile tile in occupyingTiles){
+			if(tile == null)continue;
 			Instantiate(Global.instance.effects.destroyBuildingEffect, tile.position, Quaternion.identity);
 		}
 	}
@@ -323,6 +324,7 @@ public class NeutralCamp : MonoBehaviour {
 		}
 		defenders.Clear ();
 		foreach(WorldMapTile t in occupyingTiles){
+			if(t == null)continue;
 			t.neutralCamp = null;
 		}
 		// Deregistering before UpdateNeutralZoneTiles keeps this camp out of the recomputed zones.
