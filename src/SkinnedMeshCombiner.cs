@@ -89,7 +89,9 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 
         
         
-        newSkin = gameObject.AddComponent<SkinnedMeshRenderer>();
+        newSkin = gameObject.GetComponent<SkinnedMeshRenderer>();
+        if (newSkin == null) newSkin = gameObject.AddComponent<SkinnedMeshRenderer>();
+        newSkin.enabled = true;
         newSkin.sharedMesh = new Mesh();
         // Merging submeshes gives a single submesh, drawn with the one shared material. Vertices
         // keep ciList order, which is the order boneWeights was filled in.
