@@ -118,7 +118,7 @@ public class SquadSaveData {
                 summonTypePrefab = Global.instance.characters.GetCharacter(data.typeID);
             }
             Character character = squad.SpawnTroop(false, leader, false, summonTypePrefab);
-            character.isLoaded = true;
+            if(character) character.isLoaded = true;
             if(character) CharacterSaveData.ApplyData(character, data);
             firstTroop = false;
         }
