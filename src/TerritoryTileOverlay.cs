@@ -9,6 +9,8 @@ public class TerritoryTileOverlay : MonoBehaviour {
 
     Building prevBuilding;
 
+    Building prevConstructBuilding;
+
     WorldMapNav mapNav
     {
         get { return WorldMapManager.instance.mapNav; }
@@ -48,11 +50,13 @@ public class TerritoryTileOverlay : MonoBehaviour {
 
     void OverlayLogic()
     {
-        // The texture is rebuilt only when the selection changes, not every frame.
-        if (prevBuilding != building)
+        // The texture is rebuilt only when the selection or the building being placed changes,
+        // not every frame.
+        if (prevBuilding != building || prevConstructBuilding != ControlManager.instance.currentConstructBuilding)
         {
             UpdateOverlay();
             prevBuilding = building;
+            prevConstructBuilding = ControlManager.instance.currentConstructBuilding;
         }
 
         bool show = false;
