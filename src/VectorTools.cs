@@ -15,6 +15,9 @@ public class VectorTools {
         //Want to normalize the vector so we can get just direction and not vector location
         //Source: https://docs.unity3d.com/ScriptReference/Vector3-normalized.html
         float vectorLenth = (pointingVector.magnitude);
+        if (vectorLenth == 0f) {
+            return Vector3.zero;
+        }
 
         return pointingVector / vectorLenth;
     }
