@@ -71,12 +71,18 @@ public class VillagerJobBaker : VillagerJob {
 
     void DeliverLogic() {
         if(deliveryBuilding == null) {
+            if (bakery != null) {
+                bakery.status.deliveryReady = true;
+            }
             ResetJobState();
             return;
         }
   
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath) {
+            if (bakery != null) {
+                bakery.status.deliveryReady = true;
+            }
             ResetJobState();
             return;
         }
