@@ -109,9 +109,12 @@ public class VillagerJobGrainFarmer : VillagerJob
         if (distance > fieldWorkDistance)
         {
             animHarvestField = false;
-            // The return value is ignored here, so an unreachable field keeps being retried
-            // instead of aborting like the fisherman does.
-            character.charAI.MoveToPosition(fieldTransform.position);
+            // An unreachable field aborts the job, like the fisherman does.
+            if (!character.charAI.MoveToPosition(fieldTransform.position))
+            {
+                ResetJobState();
+                return;
+            }
         }
         else
         {
@@ -142,7 +145,11 @@ public class VillagerJobGrainFarmer : VillagerJob
         if (distance > fieldWorkDistance)
         {
             animSeedField = false;
-            character.charAI.MoveToPosition(fieldTransform.position);
+            if (!character.charAI.MoveToPosition(fieldTransform.position))
+            {
+                ResetJobState();
+                return;
+            }
         }
         else
         {
