@@ -174,7 +174,7 @@ public class WeaponCollider : MonoBehaviour
     
     bool CanHitTarget(Character target)
     {
-        if (target == null || !target.canHit)
+        if (target == null || !target.canHit || hitChars.Contains(target))
         {
             return false;
         }
@@ -185,11 +185,6 @@ public class WeaponCollider : MonoBehaviour
         }
 
         if (owner == target)
-        {
-            return false;
-        }
-
-        if (hitChars.Contains(target))
         {
             return false;
         }
