@@ -127,6 +127,7 @@ public class VillagerJobAppleFarmer : VillagerJob {
 
     void DeliverLogic() {
         if (deliveryBuilding == null) {
+            if (orchard != null) orchard.status.deliveryReady = true;
             ResetJobState();
             return;
         }
@@ -134,6 +135,7 @@ public class VillagerJobAppleFarmer : VillagerJob {
 
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath) {
+            if (orchard != null) orchard.status.deliveryReady = true;
             ResetJobState();
             return;
         }

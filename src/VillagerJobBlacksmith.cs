@@ -86,12 +86,14 @@ public class VillagerJobBlacksmith : VillagerJob {
 
     void DeliverLogic() {
         if(deliveryBuilding == null || smithy == null) {
+            if (smithy != null) smithy.status.deliveryReady = true;
             ResetJobState();
             return;
         }
   
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath) {
+            if (smithy != null) smithy.status.deliveryReady = true;
             ResetJobState();
             return;
         }

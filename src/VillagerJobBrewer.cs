@@ -74,12 +74,14 @@ public class VillagerJobBrewer : VillagerJob
     {
         if (deliveryBuilding == null)
         {
+            if (brewery != null) brewery.status.deliveryReady = true;
             ResetJobState();
             return;
         }
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath)
         {
+            if (brewery != null) brewery.status.deliveryReady = true;
             ResetJobState();
             return;
         }

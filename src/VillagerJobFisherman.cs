@@ -74,12 +74,14 @@ public class VillagerJobFisherman : VillagerJob {
     {
         if (deliveryBuilding == null)
         {
+            if (fishingHut != null) fishingHut.status.deliveryReady = true;
             ResetJobState();
             return;
         }
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath)
         {
+            if (fishingHut != null) fishingHut.status.deliveryReady = true;
             ResetJobState();
             return;
         }

@@ -163,12 +163,14 @@ public class VillagerJobGrainFarmer : VillagerJob
     {
         if (deliveryBuilding == null)
         {
+            if (farm != null) farm.status.deliveryReady = true;
             ResetJobState();
             return;
         }
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath)
         {
+            if (farm != null) farm.status.deliveryReady = true;
             ResetJobState();
             return;
         }

@@ -229,6 +229,7 @@ public class VillagerJobHopsFarmer : VillagerJob
     {
         if (deliveryBuilding == null)
         {
+            if (farm != null) farm.status.deliveryReady = true;
             ResetJobState();
             return;
         }
@@ -238,6 +239,7 @@ public class VillagerJobHopsFarmer : VillagerJob
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath)
         {
+            if (farm != null) farm.status.deliveryReady = true;
             ResetJobState();
             return;
         }

@@ -129,6 +129,7 @@ public class VillagerJobIronMiner : VillagerJob
     {
         if (deliveryBuilding == null)
         {
+            if (mine != null) mine.status.deliveryReady = true;
             ResetJobState();
             return;
         }
@@ -136,6 +137,7 @@ public class VillagerJobIronMiner : VillagerJob
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath)
         {
+            if (mine != null) mine.status.deliveryReady = true;
             ResetJobState();
             return;
         }

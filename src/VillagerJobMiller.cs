@@ -96,12 +96,14 @@ public class VillagerJobMiller : VillagerJob {
     private void DeliverLogic() {
 
         if (deliveryBuilding == null || mill == null) {
+            if (mill != null) mill.status.deliveryReady = true;
             ResetJobState();
             return;
         }
 
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath) {
+            if (mill != null) mill.status.deliveryReady = true;
             ResetJobState();
             return;
         }

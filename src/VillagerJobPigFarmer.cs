@@ -100,12 +100,14 @@ public class VillagerJobPigFarmer : VillagerJob {
     private void DeliverLogic() {
 
         if (deliveryBuilding == null) {
+            if (farm != null) farm.status.deliveryReady = true;
             ResetJobState();
             return;
         }
 
         MoveToBuildingsResult result = villager.MoveToBuilding(deliveryBuilding);
         if (!result.hasPath) {
+            if (farm != null) farm.status.deliveryReady = true;
             ResetJobState();
             return;
         }

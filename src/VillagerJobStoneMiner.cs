@@ -149,6 +149,7 @@ public class VillagerJobStoneMiner : VillagerJob
 	{
 		if (this.deliveryBuilding == null)
 		{
+			if (this.quarry != null) this.quarry.status.deliveryReady = true;
 			this.ResetJobState();
 		}
 		else
@@ -156,6 +157,7 @@ public class VillagerJobStoneMiner : VillagerJob
 			MoveToBuildingsResult moveToBuildingsResult = this.villager.MoveToBuilding(this.deliveryBuilding);
 			if (!moveToBuildingsResult.hasPath)
 			{
+				if (this.quarry != null) this.quarry.status.deliveryReady = true;
 				this.ResetJobState();
 			}
 			else

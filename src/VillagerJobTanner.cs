@@ -94,6 +94,7 @@ public class VillagerJobTanner : VillagerJob
 	private void DeliverLogic ()
 	{
 		if (deliveryBuilding == null) {
+			if (tannery != null) tannery.status.deliveryReady = true;
 			ResetJobState ();
 			return;
 		}
@@ -101,6 +102,7 @@ public class VillagerJobTanner : VillagerJob
 		MoveToBuildingsResult result = villager.MoveToBuilding (deliveryBuilding);
 
 		if (!result.hasPath) {
+			if (tannery != null) tannery.status.deliveryReady = true;
 			ResetJobState ();
 			return;
 		}

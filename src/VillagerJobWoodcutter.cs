@@ -152,6 +152,7 @@ public class VillagerJobWoodcutter : VillagerJob
 	private void DeliverLogic ()
 	{
 		if (deliveryBuilding == null) {
+			if (lumberCamp != null) lumberCamp.status.deliveryReady = true;
 			ResetJobState ();
 			return;
 		}
@@ -159,6 +160,7 @@ public class VillagerJobWoodcutter : VillagerJob
 		MoveToBuildingsResult result = villager.MoveToBuilding (deliveryBuilding);
 
 		if (!result.hasPath) {
+			if (lumberCamp != null) lumberCamp.status.deliveryReady = true;
 			ResetJobState ();
 			return;
 		}
