@@ -67,11 +67,12 @@ public class WorldMapManager : MonoBehaviour
     public void UpdateMapBounds()
     {
         float half = (mapNav.mapHorizontalSize / 2) * mapNav.nodeSize;
+        float halfZ = (mapNav.mapVerticalSize / 2) * mapNav.nodeSize;
         Vector3 c = transform.position;
         mapBounds.minX = c.x - half;
         mapBounds.maxX = c.x + half;
-        mapBounds.minZ = c.z - half;
-        mapBounds.maxZ = c.z + half;
+        mapBounds.minZ = c.z - halfZ;
+        mapBounds.maxZ = c.z + halfZ;
     }
 
     public void ToggleTreeTops()

@@ -22,11 +22,10 @@ namespace MapNavKit
 
         public bool hasGrid { get { return nodes != null; } }
 
-        // The corner of cell (0,0). Both axes use mapHorizontalSize / 2 (integer), as the minimap does.
+        // The corner of cell (0,0): half of each axis's size (integer) back, as the minimap takes it.
         Vector3 Origin()
         {
-            float half = (mapHorizontalSize / 2) * nodeSize;
-            return transform.position - new Vector3(half, 0f, half);
+            return transform.position - new Vector3((mapHorizontalSize / 2) * nodeSize, 0f, (mapVerticalSize / 2) * nodeSize);
         }
 
         protected virtual MapNavNode CreateNode(int q, int r)
