@@ -1,3 +1,4 @@
+using DarkTonic.MasterAudio;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -220,6 +221,19 @@ public class ActionModeTests
             lord.transform.position -= CameraControl.GetCameraFacingDirection() * 10f;
             game.Run("frames 2");
             Assert.Null(ControlManager.instance.hoverInteractObject);
+        }
+    }
+
+    [Fact]
+    public void TheForestIsHeardAroundTheLord()
+    {
+        using (var game = new GameScene())
+        {
+            Character lord = EnterActionMode(game);
+            lord.transform.position = WorldMapManager.instance.allTiles.OrderByDescending(t => WorldMapManager.instance.GetTilesAroundSimple(t, 6)
+                .Count(n => n.resourceDeposit && n.resourceDeposit.depositType == ResourceDepositType.Trees)).First().position;
+            game.Run("frames 200");
+            Assert.Contains(MasterAudio.played, s => s.group == "AmbienceForest");
         }
     }
 
