@@ -112,6 +112,36 @@ public class EconomyTests
     }
 
     [Fact]
+    public void ALoadWhoseStorehouseIsTornDownOnTheWayGoesToTheKeep()
+    {
+        using (var game = NewGame())
+        {
+            Building hut = Place(game, BuildingType.WoodcutterHut, TileBeside(n => n.resourceDeposit && n.resourceDeposit.depositType == ResourceDepositType.Trees));
+            Building store = Place(game, BuildingType.Storehouse, FreeTiles().Where(t => WorldMapManager.instance.GetTilesAroundSimple(t, 1).All(n => n.IsEmpty() && n.territory && !n.fertile))
+                .OrderBy(t => Vector3.Distance(t.position, hut.centerPosition)).First());
+            game.Run("press Mouse1");
+            VillagerJob job = hut.workerData.worker.GetComponent<VillagerJob>();
+            System.Func<int> trees = () => hut.jobTiles.Where(t => t.resourceDeposit && t.resourceDeposit.depositType == ResourceDepositType.Trees).Sum(t => t.resourceDeposit.resourceAmount);
+            int felled = trees() - 1;
+
+            // The sawn load waits for the worker's next decision; at normal speed he is caught on his way.
+            TimeManager.instance.targetTimeScale = 10;
+            RunUntil(game, () => hut.status.deliveryReady, 500);
+            TimeManager.instance.targetTimeScale = 1;
+            RunUntil(game, () => job.deliveryBuilding != null, 500);
+            Assert.Equal(store, job.deliveryBuilding);
+            int wood = Resources.wood;
+            game.Run("click GUIConstructionPanel.ClickClearLand", Mouse(store.currentTile), "frames 1", "press Mouse0", "frames 1", "press Mouse1");
+            Assert.Equal(wood + 8, Resources.wood);                        // the storehouse's salvage
+
+            TimeManager.instance.targetTimeScale = 10;
+            RunUntil(game, () => Resources.wood > wood + 8, 500);
+            Assert.Equal(wood + 8 + 5, Resources.wood);                    // the same load, at the keep
+            Assert.Equal(felled, trees());
+        }
+    }
+
+    [Fact]
     public void HousingPaysGoldLessUpkeepShownInTheGoldPanel()
     {
         using (var game = NewGame())
