@@ -51,6 +51,7 @@ public class InvasionManager : MonoBehaviour
         else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         // Nothing else assigns it.
