@@ -113,8 +113,10 @@ public class CharacterMeshCombiner : MonoBehaviour
             bindPoseList.Add(bonesList[mm].worldToLocalMatrix);
         }
 
-        //  create a new skinned mesh renderer
-        refSkinnedMeshRenderer = outputObject.AddComponent<SkinnedMeshRenderer>();
+        //  create a new skinned mesh renderer, or reuse the one the output object already has
+        refSkinnedMeshRenderer = outputObject.GetComponent<SkinnedMeshRenderer>();
+        if (refSkinnedMeshRenderer == null) refSkinnedMeshRenderer = outputObject.AddComponent<SkinnedMeshRenderer>();
+        refSkinnedMeshRenderer.enabled = true;
         //  set the shared mesh as a new mesh
         refSkinnedMeshRenderer.sharedMesh = new Mesh();
         //  combine meshes
