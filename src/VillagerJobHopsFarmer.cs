@@ -132,7 +132,11 @@ public class VillagerJobHopsFarmer : VillagerJob
         if (distance > 0.5f)
         {
             animHarvest = false;
-            character.charAI.MoveToPosition(targetWorkPosition.position);
+            if (!character.charAI.MoveToPosition(targetWorkPosition.position))
+            {
+                ResetJobState();
+                return;
+            }
         }
         else
         {
@@ -203,7 +207,11 @@ public class VillagerJobHopsFarmer : VillagerJob
         if (distance > 0.5f)
         {
             animPlant = false;
-            character.charAI.MoveToPosition(targetWorkPosition.position);
+            if (!character.charAI.MoveToPosition(targetWorkPosition.position))
+            {
+                ResetJobState();
+                return;
+            }
         }
         else
         {
