@@ -40,26 +40,26 @@ public class CloudSystem : MonoBehaviour
 		CloudModel cloudModel = null;
 		if (cloudPrefabs.Count > 0)
 		{
-			cloudModel = cloudPrefabs[UnityEngine.Random.Range(0, cloudPrefabs.Count)];
+			cloudModel = cloudPrefabs[Random.Range(0, cloudPrefabs.Count)];
 		}
 		if (cloudModel == null)
 		{
 			return;
 		}
-		float x = 0f - worldBounds.x;
+		float x = -worldBounds.x;
 		// Random.Range with the bounds given high-to-low still returns a value within them, so z
 		// spans -y to +y.
-		float z = UnityEngine.Random.Range(worldBounds.y, 0f - worldBounds.y);
+		float z = Random.Range(worldBounds.y, -worldBounds.y);
 		if (randomPos)
 		{
-			x = UnityEngine.Random.Range(worldBounds.x, 0f - worldBounds.x);
+			x = Random.Range(worldBounds.x, -worldBounds.x);
 		}
-		float height = UnityEngine.Random.Range(cloudHeight.x, cloudHeight.y);
+		float height = Random.Range(cloudHeight.x, cloudHeight.y);
 		Vector3 position = new Vector3(x, height, z);
-		CloudModel cloudInstance = UnityEngine.Object.Instantiate(cloudModel, position, base.transform.rotation);
+		CloudModel cloudInstance = Instantiate(cloudModel, position, transform.rotation);
 		// The instance is added to clouds so CheckClouds and ClearClouds can act on it.
 		clouds.Add(cloudInstance);
-		cloudInstance.transform.parent = base.transform;
+		cloudInstance.transform.parent = transform;
 	}
 
 	public void RefreshClouds()
@@ -96,14 +96,14 @@ public class CloudSystem : MonoBehaviour
 				continue;
 			}
 			bool insideBounds = true;
-			Transform transform = cloud.transform;
-			if (transform.position.x > worldBounds.x || transform.position.x < 0f - worldBounds.x || transform.position.z > worldBounds.y || transform.position.z < 0f - worldBounds.y)
+			Transform cloudTransform = cloud.transform;
+			if (cloudTransform.position.x > worldBounds.x || cloudTransform.position.x < -worldBounds.x || cloudTransform.position.z > worldBounds.y || cloudTransform.position.z < -worldBounds.y)
 			{
 				insideBounds = false;
 			}
 			if (!insideBounds)
 			{
-				UnityEngine.Object.Destroy(cloud.gameObject);
+				Destroy(cloud.gameObject);
 				SpawnCloud();
 			}
 		}
@@ -118,15 +118,15 @@ public class CloudSystem : MonoBehaviour
 	{
 		foreach (CloudModel cloud in clouds)
 		{
-			if ((bool)cloud)
+			if (cloud)
 			{
-				UnityEngine.Object.Destroy(cloud.gameObject);
+				Destroy(cloud.gameObject);
 			}
 		}
 	}
 
 	private void CleanCloudsList()
 	{
-		clouds.RemoveAll((CloudModel obj) => obj == null);
+		clouds.RemoveAll(obj => obj == null);
 	}
 }
