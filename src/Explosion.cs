@@ -41,7 +41,7 @@ public class Explosion : MonoBehaviour
 	public virtual void Explode()
 	{
 		HitData hitData = this.hitData.Clone();
-		hitData.hitOrigin = base.transform.position;
+		hitData.hitOrigin = transform.position;
 		if (useCustomHitOrigin)
 		{
 			hitData.hitOrigin = customHitOrigin;
@@ -51,7 +51,7 @@ public class Explosion : MonoBehaviour
 			HitData characterHitData = hitData.Clone();
 			if (applyDistanceDamageModifier)
 			{
-				float distance = character.DistanceFromPosition(base.transform.position);
+				float distance = character.DistanceFromPosition(transform.position);
 				// Linear falloff, clamped at zero. With radius 4 and distance 1, the modifier is
 				// 0.75, so 20 damage becomes 15.
 				float modifier = 1f - distance / radius;
@@ -59,8 +59,8 @@ public class Explosion : MonoBehaviour
 				{
 					modifier = 0f;
 				}
-				characterHitData.hitDamage.damage = Mathf.RoundToInt((float)characterHitData.hitDamage.damage * modifier);
-				characterHitData.hitDamage.knockback = Mathf.RoundToInt((float)characterHitData.hitDamage.knockback * modifier);
+				characterHitData.hitDamage.damage = Mathf.RoundToInt(characterHitData.hitDamage.damage * modifier);
+				characterHitData.hitDamage.knockback = Mathf.RoundToInt(characterHitData.hitDamage.knockback * modifier);
 			}
 			character.charAct.GetHit(characterHitData);
 		}
@@ -68,14 +68,14 @@ public class Explosion : MonoBehaviour
 		{
 			// Building damage only reaches the tile under the explosion's own position, whatever
 			// the radius. Traps are skipped.
-			WorldMapTile tileAtPosition = WorldMapManager.instance.GetTileAtPosition(base.transform.position);
+			WorldMapTile tileAtPosition = WorldMapManager.instance.GetTileAtPosition(transform.position);
 			if (tileAtPosition.building != null && !tileAtPosition.building.isTrap)
 			{
 				tileAtPosition.building.stats.health -= buildingDamage;
 				tileAtPosition.building.OnBuildingHit(null);
 			}
 		}
-		if ((bool)particleEffect)
+		if (particleEffect)
 		{
 			// The particle effect and sound effect are unparented before Destroy so they outlive
 			// this object.
@@ -83,32 +83,32 @@ public class Explosion : MonoBehaviour
 		}
 		if (explodeSound != string.Empty)
 		{
-			MasterAudio.PlaySound3DAtVector3AndForget(explodeSound, base.transform.position);
+			MasterAudio.PlaySound3DAtVector3AndForget(explodeSound, transform.position);
 		}
-		if ((bool)soundEffect)
+		if (soundEffect)
 		{
 			soundEffect.transform.parent = null;
 		}
-		UnityEngine.Object.Destroy(base.gameObject);
+		Destroy(gameObject);
 	}
 
 	private List<Character> GetCharactersInRadius()
 	{
 		List<Character> list = new List<Character>();
 		list.AddRange(EntityManager.instance.allCharacters);
-		list.RemoveAll((Character obj) => obj == null || !obj.canHit);
+		list.RemoveAll(obj => obj == null || !obj.canHit);
 		if (!hitAllies)
 		{
-			list.RemoveAll((Character obj) => obj.team == team);
+			list.RemoveAll(obj => obj.team == team);
 		}
 		if (squareRadius)
 		{
 			// Square mode uses a fixed distance of 5, not radius.
-			list.RemoveAll((Character obj) => !obj.IsInSquareDistance(base.transform.position, 5f));
+			list.RemoveAll(obj => !obj.IsInSquareDistance(transform.position, 5f));
 		}
 		else
 		{
-			list.RemoveAll((Character obj) => obj.DistanceFromPosition(base.transform.position) > radius);
+			list.RemoveAll(obj => obj.DistanceFromPosition(transform.position) > radius);
 		}
 		return list;
 	}
