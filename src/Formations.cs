@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -58,7 +57,7 @@ public class Formations
 			}
 			else if (column == 2)
 			{
-				sideOffset = 0f - sideSpacing;
+				sideOffset = -sideSpacing;
 			}
 			else if (column == 3)
 			{
@@ -66,7 +65,7 @@ public class Formations
 			}
 			else if (column == 4)
 			{
-				sideOffset = (0f - sideSpacing) * 2f;
+				sideOffset = -sideSpacing * 2f;
 			}
 			else if (column == 5)
 			{
@@ -74,7 +73,7 @@ public class Formations
 			}
 			else if (column == 6)
 			{
-				sideOffset = (0f - sideSpacing) * 3f;
+				sideOffset = -sideSpacing * 3f;
 			}
 			else if (column == 7)
 			{
@@ -82,7 +81,7 @@ public class Formations
 			}
 			else if (column == 8)
 			{
-				sideOffset = (0f - sideSpacing) * 4f;
+				sideOffset = -sideSpacing * 4f;
 			}
 			else if (column == 9)
 			{
@@ -90,9 +89,9 @@ public class Formations
 			}
 			else if (column == 10)
 			{
-				sideOffset = (0f - sideSpacing) * 5f;
+				sideOffset = -sideSpacing * 5f;
 			}
-			Vector3 position = pointer.transform.position + (pointer.transform.right * sideOffset + pointer.transform.forward * (0f - backDistance));
+			Vector3 position = pointer.transform.position + (pointer.transform.right * sideOffset + pointer.transform.forward * -backDistance);
 			list.Add(position);
 			column++;
 			if (column >= columns)
@@ -109,7 +108,7 @@ public class Formations
 			{
 				sum += item;
 			}
-			Vector3 average = sum / (float)list.Count;
+			Vector3 average = sum / list.Count;
 			// Shifts every slot so their average lands on the pointer.
 			Vector3 shift = pointer.transform.position - average;
 			for (int j = 0; j < list.Count; j++)
@@ -135,11 +134,11 @@ public class Formations
 		}
 		// The circumference is about count times 1.3 times spacing. For 10 troops at spacing 1.8,
 		// the radius is about 3.72.
-		float circleRadius = (float)count / ((float)Math.PI * 2f) * (spacing * 1.3f);
-		float angleStep = (float)Math.PI * 2f / (float)count;
+		float circleRadius = count / (Mathf.PI * 2f) * (spacing * 1.3f);
+		float angleStep = Mathf.PI * 2f / count;
 		for (int i = 0; i < count; i++)
 		{
-			float angle = angleStep * (float)i;
+			float angle = angleStep * i;
 			float x = Mathf.Cos(angle) * circleRadius;
 			float z = Mathf.Sin(angle) * circleRadius;
 			list.Add(new Vector3(x + pointer.position.x, pointer.position.y, z + pointer.position.z));
