@@ -1,4 +1,7 @@
-public class MusicSoundManager : UnityEngine.MonoBehaviour
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MusicSoundManager : MonoBehaviour
 {
 	public static MusicSoundManager instance;
 
@@ -8,7 +11,7 @@ public class MusicSoundManager : UnityEngine.MonoBehaviour
 
 	private const float intervalDuration = 2.5f;
 
-	public System.Collections.Generic.List<MusicTrack> trackList = new System.Collections.Generic.List<MusicTrack>();
+	public List<MusicTrack> trackList = new List<MusicTrack>();
 
 	public MusicTrackType targetTrackType;
 
@@ -36,14 +39,14 @@ public class MusicSoundManager : UnityEngine.MonoBehaviour
 		{
 			if (intervalTimer > 0f)
 			{
-				intervalTimer -= UnityEngine.Time.deltaTime;
+				intervalTimer -= Time.deltaTime;
 			}
 			else if (targetTrackType != MusicTrackType.Victory && targetTrackType != MusicTrackType.Defeat && targetTrackType != MusicTrackType.Retreat)
 			{
 				PlayRandomTrackOfType(targetTrackType);
 				// Also set when no track of the type exists, so the lookup is retried every 2.5
 				// seconds rather than every frame.
-				intervalTimer = 2.5f;
+				intervalTimer = intervalDuration;
 			}
 		}
 		else
@@ -56,7 +59,7 @@ public class MusicSoundManager : UnityEngine.MonoBehaviour
 			}
 			// While a track plays, the timer is held at 2.5 seconds, so a full pause always
 			// follows the end of a track.
-			intervalTimer = 2.5f;
+			intervalTimer = intervalDuration;
 		}
 	}
 
@@ -76,17 +79,17 @@ public class MusicSoundManager : UnityEngine.MonoBehaviour
 		}
 		else if (InvasionManager.instance.attackInProgress)
 		{
-			bool flag = false;
+			bool bossInvading = false;
 			Squad[] invasionSquads = EntityManager.instance.GetInvasionSquads(true, false);
 			foreach (Squad squad in invasionSquads)
 			{
-				if (!(squad == null) && squad.tier == SquadTier.Boss)
+				if (squad != null && squad.tier == SquadTier.Boss)
 				{
-					flag = true;
+					bossInvading = true;
 					break;
 				}
 			}
-			if (flag)
+			if (bossInvading)
 			{
 				targetTrackType = MusicTrackType.Boss;
 			}
@@ -104,7 +107,7 @@ public class MusicSoundManager : UnityEngine.MonoBehaviour
 	public MusicTrack PlayRandomTrackOfType(MusicTrackType mType)
 	{
 		MusicTrack trackOfType = GetTrackOfType(mType);
-		if ((bool)trackOfType)
+		if (trackOfType)
 		{
 			MusicTrack result = PlayTrack(trackOfType);
 			currentTrack = result;
@@ -119,22 +122,22 @@ public class MusicSoundManager : UnityEngine.MonoBehaviour
 		{
 			return null;
 		}
-		MusicTrack audioSource = UnityEngine.Object.Instantiate(track);
-		currentTrack = audioSource;
-		if ((bool)SoundManager.instance.soundHolder)
+		MusicTrack trackInstance = Instantiate(track);
+		currentTrack = trackInstance;
+		if (SoundManager.instance.soundHolder)
 		{
-			audioSource.transform.SetParent(SoundManager.instance.soundHolder);
+			trackInstance.transform.SetParent(SoundManager.instance.soundHolder);
 		}
-		return audioSource;
+		return trackInstance;
 	}
 
 	private MusicTrack GetTrackOfType(MusicTrackType mType)
 	{
-		System.Collections.Generic.List<MusicTrack> list = trackList.FindAll((MusicTrack obj) => obj != null && obj.trackType == mType);
+		List<MusicTrack> list = trackList.FindAll(obj => obj != null && obj.trackType == mType);
 		if (list.Count > 0)
 		{
 			// The integer Range excludes its max, so a count of 3 gives 0 to 2.
-			return list[UnityEngine.Random.Range(0, list.Count)];
+			return list[Random.Range(0, list.Count)];
 		}
 		return null;
 	}
