@@ -163,16 +163,16 @@ public class VillagerJobResident : VillagerJob
 	{
 		// decideActionTimer holds the model index chosen in InitRandomValues, so it must be set
 		// before Start runs; floor of e.g. 2.0 picks model 2 and every other model is destroyed.
-		int num = Mathf.FloorToInt(decideActionTimer);        
+		int modelIndex = Mathf.FloorToInt(decideActionTimer);        
 		if (characterModels.Count > 0)
 		{
 			for (int i = 0; i < characterModels.Count; i++)
 			{
-				if (i != num && characterModels[i] != null)
+				if (i != modelIndex && characterModels[i] != null)
 				{
 					Destroy(characterModels[i]);
 				}
-				else if (i == num && characterModels[i] != null)
+				else if (i == modelIndex && characterModels[i] != null)
 				{
 					characterModels[i].SetActive(true);
 				}
