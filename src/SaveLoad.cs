@@ -77,6 +77,7 @@ public class SaveLoad : MonoBehaviour
                 SaveDataSettings data = null;
 
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new SaveDataBinder();
                 using (FileStream stream = File.Open(GetSettingsSavePath(), FileMode.Open))
                 {
                     data = (SaveDataSettings)formatter.Deserialize(stream);
@@ -141,6 +142,7 @@ public class SaveLoad : MonoBehaviour
                 SaveDataPlayer data = null;
 
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new SaveDataBinder();
                 using (FileStream stream = File.Open(GetPlayerSavePath(), FileMode.Open))
                 {
                     data = (SaveDataPlayer)formatter.Deserialize(stream);
@@ -492,6 +494,7 @@ public class SaveLoad : MonoBehaviour
 				SaveDataGame data = null;
 
 				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new SaveDataBinder();
 				using (FileStream stream = File.Open(GameSaveFilePath(fileName), FileMode.Open))
 				{
 					data = (SaveDataGame)formatter.Deserialize(stream);
@@ -520,6 +523,7 @@ public class SaveLoad : MonoBehaviour
         try
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveDataBinder();
             using (FileStream stream = File.Open(filePath, FileMode.Open))
             {
                 data = (SaveDataGame)formatter.Deserialize(stream);
