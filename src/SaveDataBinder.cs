@@ -32,8 +32,6 @@ public class SaveDataBinder : SerializationBinder
 
     static bool IsSaveDataType(Type type)
     {
-        if (type.IsArray)
-            return IsSaveDataType(type.GetElementType());
         if (type.IsGenericType)
         {
             if (type.GetGenericTypeDefinition() != typeof(List<>))
